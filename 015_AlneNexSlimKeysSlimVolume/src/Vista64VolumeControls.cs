@@ -1,0 +1,63 @@
+namespace AlneNex.SlimKeys.SlimVolume
+{
+    /// <summary>
+    /// Forwards every member to Vista64VolumeControlsBridge. Initialize and Shutdown do nothing
+    /// here.
+    /// </summary>
+    class Vista64VolumeControls : VolumeControls
+    {
+        private Vista64VolumeControlsBridge m_bridge = new Vista64VolumeControlsBridge();
+
+        public override string DeviceName
+        {
+            get { return m_bridge.DeviceName; }
+        }
+
+        public override bool IsMute
+        {
+            get
+            {
+                return m_bridge.IsMute;
+            }
+            set
+            {
+                m_bridge.IsMute = value;
+            }
+        }
+
+        public override int Volume
+        {
+            get
+            {
+                return m_bridge.Volume;
+            }
+            set
+            {
+                m_bridge.Volume = value;
+            }
+        }
+
+        public override int MaximumVolume
+        {
+            get { return m_bridge.MaximumVolume; }
+        }
+
+        public override int VolumeResolution
+        {
+            get { return m_bridge.VolumeResolution; }
+        }
+
+        public override void Initialize()
+        {
+        }
+
+        public override void SelectNextDevice()
+        {
+            m_bridge.SelectNextDevice();
+        }
+
+        public override void Shutdown()
+        {
+        }
+    }
+}
