@@ -51,8 +51,8 @@ namespace AlneNex.SlimKeys.SlimGrab
 			this.label3 = new System.Windows.Forms.Label();
 			this.passwordTextBox = new System.Windows.Forms.TextBox();
 			this.rememberPasswordCheckBox = new System.Windows.Forms.CheckBox();
-			this.cancelButton = new AlneNex.SlimKeys.SlimGrab.SlimKeysButton();
-			this.acceptButton = new AlneNex.SlimKeys.SlimGrab.SlimKeysButton();
+			this.cancelButton = new AlneNex.SlimKeys.SlimKeysButton();
+			this.acceptButton = new AlneNex.SlimKeys.SlimKeysButton();
 			this.SuspendLayout();
 			// 
 			// label1

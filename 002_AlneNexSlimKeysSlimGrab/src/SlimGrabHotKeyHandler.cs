@@ -218,7 +218,7 @@ namespace AlneNex.SlimKeys.SlimGrab
 			}
 
 			string boundary = Guid.NewGuid().ToString();
-			HttpWebRequest request = WebRequest.Create("https://twitpic.com/api/upload") as HttpWebRequest;
+			HttpWebRequest request = WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["slimGRAB.TwitPicUploadUrl"] ?? "https://twitpic.com/api/upload") as HttpWebRequest;
 			request.AllowWriteStreamBuffering = true;
 			request.ContentType = string.Format("multipart/form-data; boundary={0}", boundary);
 			request.Method = "POST";

@@ -225,6 +225,8 @@ namespace AlneNex.SlimKeys.SlimLaunch {
 				// The hot key gets its own copy of the item. The copy is disposed if the user
 				// cancels the editor.
 				LaunchableItem item = selected.Clone();
+				// An item that cannot be copied (Clone returns null) gets no hot key.
+				if(item == null) return;
 				SlimLaunchThisHotKeyHandler handler = new SlimLaunchThisHotKeyHandler(provider, item);
 				if(m_handler.Provider.Manager.EditHandler(ref key, ref modifiers, handler)) {
 					m_handler.Provider.Manager.AddHotKey(m_handler.Provider.Manager.CreateHotKey(key, modifiers), handler);

@@ -10,9 +10,9 @@ namespace AlneNex.SlimKeys.SlimZoom
     enum GridMode
     {
         /// <summary>
-        /// Grid is explicitly 2, so the values run 0 and 2 and a cast from 1 is undefined.
+        /// ForceGrid is the grid switched off by the user; only Grid draws it.
         /// </summary>
-        None, Grid = 2
+        None, ForceGrid = 1, Grid = 2
     }
 
     enum DrawingAction

@@ -7,12 +7,11 @@ namespace AlneNex.SlimKeys.SlimZoom
 	using System.Text;
 	using System.Windows.Forms;
 	using System.Xml;
-	using AlneNex.SlimKeys.Common;
 
 	/// <summary>
 	/// This class provides the entry point for the zoom utility.
 	/// </summary>
-	internal class SlimZoomHandler : HotKeyHandler, IHelpProvider
+	internal class SlimZoomHandler : HotKeyHandler, IWindowsFormsEditor, IHelpProvider
 	{
 		/// <summary>
 		/// When <see cref="TargetScreen"/> is <see cref="TargetScreenNone"/>, no mouse targeting will occur.
@@ -49,6 +48,20 @@ namespace AlneNex.SlimKeys.SlimZoom
 		/// <param name="provider">The provider that supports this handler.</param>
 		public SlimZoomHandler(SlimZoomProvider provider)
 			: base(provider)
+		{
+		}
+
+		Control IWindowsFormsEditor.GetPropertyEditor()
+		{
+			return new SlimZoomHandlerEditor(this);
+		}
+
+		void IWindowsFormsEditor.ApplyPropertyEditor(Control propertyEditor)
+		{
+			this.TargetScreen = ((SlimZoomHandlerEditor)propertyEditor).TargetScreen;
+		}
+
+		void IWindowsFormsEditor.CancelPropertyEditor(Control propertyEditor)
 		{
 		}
 

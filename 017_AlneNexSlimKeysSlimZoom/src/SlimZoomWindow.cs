@@ -516,6 +516,7 @@ namespace AlneNex.SlimKeys.SlimZoom {
                                                 break;
                                             case DrawingAction.FilledRectangle:
                                             case DrawingAction.Rectangle:
+                                            case DrawingAction.Ovale:
                                                 graphics.Clear(Color.Transparent);
                                                 // Normalized so that dragging in any direction gives
                                                 // a non-negative width and height.
@@ -526,6 +527,8 @@ namespace AlneNex.SlimKeys.SlimZoom {
                                                     Math.Abs(location.Y - m_mouseDownLocation.Y));
                                                 if (m_drawingAction == DrawingAction.FilledRectangle) {
                                                     graphics.FillRectangle(brush, rectangle);
+                                                } else if (m_drawingAction == DrawingAction.Ovale) {
+                                                    graphics.DrawEllipse(pen, rectangle);
                                                 } else {
                                                     graphics.DrawRectangle(pen, rectangle);
                                                 }

@@ -288,6 +288,7 @@ static void *listen_main(void *unused)
             XNextEvent(dpy, &ev);
             if (ev.type == MappingNotify) { XRefreshKeyboardMapping(&ev.xmapping); continue; }
             if (ev.type != KeyPress) continue;
+            XUngrabKeyboard(dpy, ev.xkey.time);   /* end the grab the press began: later releases go to the focused window */
             for (int i = 0; i < nkeys; i++) {
                 if (keys[i].code != ev.xkey.keycode || keys[i].xmods != (ev.xkey.state & MODS)) continue;
                 XEvent m;
@@ -607,7 +608,8 @@ BOOL ShowWindow(HWND hwnd, int cmd)
         XMapRaised(dpy, t);
     } else if (cmd == 2 || cmd == 6 || cmd == 7) {
         Window c = with_prop(t, a_wmstate);
-        XIconifyWindow(dpy, c ? c : t, DefaultScreen(dpy));
+        if (c) XIconifyWindow(dpy, c, DefaultScreen(dpy));
+        else XUnmapWindow(dpy, t);   /* no window manager: nothing would iconify it */
     } else {
         if ((cmd == 1 || cmd == 9) && r && r->saved) {
             XMoveResizeWindow(dpy, t, r->x, r->y, r->cx, r->cy);

@@ -233,7 +233,7 @@ namespace AlneNex.SlimKeys
                 {
                     m_manager.DisplayAlert(Messages.PlugInErrorTitle,
                         string.Format(Messages.PlugInErrorFormat,
-                        handler.Provider.Verb, ex.Message));
+                        handler.Provider.Verb + ": " + ex.Message));
                 }
             }
         }

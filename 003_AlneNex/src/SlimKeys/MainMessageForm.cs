@@ -239,6 +239,20 @@ namespace AlneNex.SlimKeys {
         public void UpdateTrayIcon(bool validHotKey) {
             this.TrayIcon.Visible = !validHotKey || !this.m_openProvider.HideTrayIcon;
         }
+        /// <summary>
+        /// True while the tray icon can carry balloon alerts: it is visible and the Windows shell
+        /// holds it (elsewhere no BalloonTipClosed arrives to advance the alert queue).
+        /// </summary>
+        internal bool TrayIconShown {
+            get { return this.TrayIcon.Visible && Environment.OSVersion.Platform == PlatformID.Win32NT; }
+        }
+        /// <summary>
+        /// Queues an alert for the tray balloon; called on this form's thread.
+        /// </summary>
+        internal void ShowAlert(Alert alert) {
+            m_alerts.Enqueue(alert);
+            DisplayNextAlert(false);
+        }
         protected override void WndProc(ref Message m) {
             // The base handler runs first. For WM_HOTKEY, wParam carries the id of the hot key
             // that fired.

@@ -36,7 +36,7 @@ namespace AlneNex.SlimKeys
 
 		public override string Description
 		{
-			get { return Messages.ProviderDescription; }
+			get { return string.Format(Messages.ProviderDescription, Verb); }
 		}
 
 		public override int LoadPriority
@@ -394,7 +394,7 @@ namespace AlneNex.SlimKeys
 				HotKeyHandler handler = CreateInstance();
 				System.Windows.Forms.Keys k = System.Windows.Forms.Keys.K,
 					windowsKey = System.Windows.Forms.Keys.LWin;
-				GlobalHotKey hotKey = base.Manager.CreateHotKey(k, windowsKey);
+				GlobalHotKey hotKey = (GlobalHotKey)base.Manager.CreateHotKey(k, windowsKey);
 
 				base.Manager.AddHotKey(hotKey, handler);
 

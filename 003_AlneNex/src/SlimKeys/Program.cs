@@ -84,7 +84,14 @@ namespace AlneNex.SlimKeys
                 Application.ApplicationExit += new EventHandler(Application_ApplicationExit);
 
                 mg_messageForm = new MainMessageForm();
+                // The constructor closes the form when startup is cancelled or fails.
+                if (mg_messageForm.IsDisposed)
+                {
+                    myProcess.Close();
+                    return;
+                }
                 mg_messageForm.FormClosed += new FormClosedEventHandler(MainMessageForm_FormClosed);
+                mg_messageForm.Show();
 
                 // run message loop
                 Application.Run();

@@ -299,7 +299,7 @@ namespace AlneNex.SlimKeys.SlimLaunch
         {
             string password = Encoding.Unicode.GetString(ProtectedData.Unprotect(Convert.FromBase64String(m_protectedPassword), Entropy, DataProtectionScope.CurrentUser));
             NetworkCredential credentials = new NetworkCredential(UserName, password);
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(address);
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create((System.Configuration.ConfigurationManager.AppSettings[ApiAddressSetting] ?? ApiAddress) + address);
             request.Credentials = credentials;
             request.UserAgent = string.Format(UAFormat, VersionInfo.StaticVersion, VersionInfo.DynamicVersion);
             return request;
@@ -405,6 +405,7 @@ namespace AlneNex.SlimKeys.SlimLaunch
                     foreach (XmlNode itemNode in itemNodes) {
                         item = new DeliciousItem(this);
                         if (item.LoadConfiguration(itemNode)) {
+                            item.Name = BuildName(item.Tag, item.Title, item.Address);
                             items.Add(item.Hash, item);
                             if (item.LastUpdate > mostRecentUpdate) {
                                 mostRecentUpdate = item.LastUpdate;
@@ -569,6 +570,10 @@ namespace AlneNex.SlimKeys.SlimLaunch
                 }
                 m_items = items;
             }
+            catch (Exception ex) {
+                System.Diagnostics.Trace.WriteLine("[EX] DeliciousSource.UpdateCompleted:");
+                System.Diagnostics.Trace.WriteLine(ex.Message);
+            }
             finally {
                 m_canUpdate.Set();
             }
@@ -582,8 +587,10 @@ namespace AlneNex.SlimKeys.SlimLaunch
 
         private const string TagPageAddressFormat = "http://del.icio.us/{0}/{1}";
         private const string PostPageAddressFormat = "http://del.icio.us/{0}?url={1}&jump=no";
-        private const string LastUpdateAddress = "https://api.del.icio.us/v1/posts/update";
-        private const string AllPostsAddress = "https://api.del.icio.us/v1/posts/all";
+        private const string ApiAddressSetting = "slimLAUNCH.Delicious.ApiBaseUrl";
+        private const string ApiAddress = "https://api.del.icio.us/v1/";
+        private const string LastUpdateAddress = "posts/update";
+        private const string AllPostsAddress = "posts/all";
         private const string UAFormat = "slimKEYS/{0} (slimLAUNCH.Delicious/{1}; +http://launcher.example/keys)";
 
         private const string AddressAttributeName = "href";

@@ -90,7 +90,7 @@ namespace AlneNex.SlimKeys.SlimSearch
         {
           try
           {
-            var request = (System.Net.HttpWebRequest)System.Net.HttpWebRequest.Create("http://www.vendor.example/slimkeys/update/slimSEARCH.PredefinedSearches.xml");
+            var request = (System.Net.HttpWebRequest)System.Net.HttpWebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["slimSEARCH.PredefinedSearchesUrl"] ?? "http://www.vendor.example/slimkeys/update/slimSEARCH.PredefinedSearches.xml");
             using (System.Net.WebResponse response = request.GetResponse())
             using (Stream stream = response.GetResponseStream())
             {

@@ -607,6 +607,7 @@ namespace AlneNex.SlimKeys.SlimSearch
       addPredefinedMenuItem.Image = global::AlneNex.SlimKeys.SlimSearch.Properties.Resources.Add16;
       addPredefinedMenuItem.Name = "addPredefinedMenuItem";
       resources.ApplyResources(addPredefinedMenuItem, "addPredefinedMenuItem");
+      addPredefinedMenuItem.Click += new EventHandler(addEntryButton_Click);
 
       //
       // addNewMenuItem
@@ -614,6 +615,7 @@ namespace AlneNex.SlimKeys.SlimSearch
       addNewMenuItem.Image = global::AlneNex.SlimKeys.SlimSearch.Properties.Resources.AddNew16;
       addNewMenuItem.Name = "addNewMenuItem";
       resources.ApplyResources(addNewMenuItem, "addNewMenuItem");
+      addNewMenuItem.Click += new EventHandler(addNewEntryButton_Click);
 
       //
       // deleteMenuItem
@@ -621,6 +623,7 @@ namespace AlneNex.SlimKeys.SlimSearch
       deleteMenuItem.Image = global::AlneNex.SlimKeys.SlimSearch.Properties.Resources.Delete16;
       deleteMenuItem.Name = "deleteMenuItem";
       resources.ApplyResources(deleteMenuItem, "deleteMenuItem");
+      deleteMenuItem.Click += new EventHandler(deleteEntryButton_Click);
 
       //
       // toolStripMenuItem1
@@ -634,6 +637,7 @@ namespace AlneNex.SlimKeys.SlimSearch
       moveUpMenuItem.Image = global::AlneNex.SlimKeys.SlimSearch.Properties.Resources.Up;
       moveUpMenuItem.Name = "moveUpMenuItem";
       resources.ApplyResources(moveUpMenuItem, "moveUpMenuItem");
+      moveUpMenuItem.Click += new EventHandler(moveUpButton_Click);
 
       //
       // moveDownMenuItem
@@ -641,6 +645,7 @@ namespace AlneNex.SlimKeys.SlimSearch
       moveDownMenuItem.Image = global::AlneNex.SlimKeys.SlimSearch.Properties.Resources.Down;
       moveDownMenuItem.Name = "moveDownMenuItem";
       resources.ApplyResources(moveDownMenuItem, "moveDownMenuItem");
+      moveDownMenuItem.Click += new EventHandler(moveDownButton_Click);
 
       //
       // editSearchGroup
@@ -744,6 +749,8 @@ namespace AlneNex.SlimKeys.SlimSearch
       searchEntryList.Name = "searchEntryList";
       searchEntryList.DrawItem += new DrawItemEventHandler(searchEntryList_DrawItem);
       searchEntryList.SelectedIndexChanged += new EventHandler(searchEntryList_SelectedIndexChanged);
+      searchEntryList.KeyDown += new KeyEventHandler(searchEntryListView_KeyDown);
+      searchEntryList.ContextMenuStrip = searchEntryListContextMenu;
 
       //
       // SlimSearchPropertyEditor

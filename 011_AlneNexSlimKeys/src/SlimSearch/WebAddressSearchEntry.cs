@@ -53,9 +53,7 @@ namespace AlneNex.SlimKeys.SlimSearch
         /// <returns>A new copy of the search entry.</returns>
         public override SearchEntry Clone()
         {
-            // The copy always uses the default settings, even when this instance was made with the
-            // private constructor.
-            return new WebAddressSearchEntry();
+            return new WebAddressSearchEntry(Title, AcceptPrefix, Prefix, RequireSpaceAfterPrefix);
         }
 
         /// <summary>

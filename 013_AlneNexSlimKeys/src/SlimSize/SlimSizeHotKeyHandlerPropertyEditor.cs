@@ -1,8 +1,6 @@
 using System.Windows.Forms;
 using System.Drawing;
-using AlneNex.SlimKeys.SlimSize.Properties;
 using System;
-using AlneNex.SlimKeys.Win32;
 using AlneNex.SlimKeys.Utils;
 
 namespace AlneNex.SlimKeys.SlimSize
@@ -243,9 +241,9 @@ namespace AlneNex.SlimKeys.SlimSize
                 // This is the reverse of ApplyChanges and it truncates. 127 gives 127 * 100 / 255
                 // = 49, so a saved 50 reloads as 49.
                 OpacityTrack.Value = m_handler.Opacity * 100 / 0xFF;
-                // With WindowOrder.None, the checkbox and combo keep their designer and load
+                // With WindowOrder.Normal, the checkbox and combo keep their designer and load
                 // defaults.
-                if (m_handler.Order != WindowOrder.None)
+                if (m_handler.Order != WindowOrder.Normal)
                 {
                     ChangeOrderCheck.Checked = m_handler.ChangeOrder;
                     OrderCombo.SelectedValue = m_handler.Order;

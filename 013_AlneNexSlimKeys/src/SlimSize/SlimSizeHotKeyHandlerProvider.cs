@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Xml;
 using AlneNex.SlimKeys;
 using System.ComponentModel;
-using AlneNex.SlimKeys.SlimSize.Properties;
 using System.Drawing;
 
 

@@ -141,6 +141,7 @@ namespace AlneNex.SlimKeys.SlimSmoke
 				m_smokeWindow.Show();
 			else
 				m_smokeWindow.Hide();
+			UpdateActiveWindow(true);
 		}
 
 		public Color SmokeColor { get { return m_smokeColor; } set { m_smokeColor = value; OnSmokeColorChanged(); } }
@@ -351,7 +352,7 @@ namespace AlneNex.SlimKeys.SlimSmoke
 		void DissolveWindows()
 		{
 			// this will do most of the work - the first call will cache existing window alphas
-			User32.EnumWindows(new Delegates.EnumWindowsProc(EnumerateWindowsToDissolve), this.ActiveWindow);
+			User32.EnumWindows(new AlneNex.Win32.Delegates.EnumWindowsProc(EnumerateWindowsToDissolve), this.ActiveWindow);
 		}
 
 		/// <summary>

@@ -286,7 +286,8 @@ namespace AlneNex.SlimKeys.SlimLaunch
         public void CopyPasswordToClipboard()
         {
             Clipboard.Clear();
-            string password = PasswordStore.UnprotectPassword(m_protectedPassword);
+            // An entry whose password was never set (new or imported without one) copies nothing.
+            string password = m_protectedPassword == null ? string.Empty : PasswordStore.UnprotectPassword(m_protectedPassword);
             if (password.Length > 0)
             {
                 Clipboard.SetText(password, TextDataFormat.Text);
@@ -573,7 +574,10 @@ namespace AlneNex.SlimKeys.SlimLaunch
             m_store.FillPossibleValues(categories, userNames, emails);
             using (EditPasswordForm form = new EditPasswordForm())
             {
-                form.ShowDialog(null, SlimLaunchPasswordsProvider.GlobalInstance, this, categories, userNames, emails);
+                if (form.ShowDialog(null, SlimLaunchPasswordsProvider.GlobalInstance, this, categories, userNames, emails) == DialogResult.OK)
+                {
+                    this.Name = m_store.BuildName(this);
+                }
             }
         }
 

@@ -145,6 +145,7 @@ namespace AlneNex.SlimKeys.SlimLaunch
 				{
 					if (frm.ShowDialog(this.ParentForm, m_provider, node.Item, m_categoryNodes.Keys, m_userNames.Keys, m_emails.Keys) == DialogResult.OK)
 					{
+						UpdateName(node.Item);
 						// Same category: only the node text is refreshed. Otherwise the node is
 						// taken out, its category node is dropped if left empty, and AddItem
 						// places the item under the new category and selects it.
@@ -372,6 +373,16 @@ namespace AlneNex.SlimKeys.SlimLaunch
 				PasswordsTreeView.Sort();
 				PasswordsTreeView.SelectedNode = itemNode;
 			}
+		}
+
+		/// <summary>
+		/// Rebuilds the launcher name after a field it is made of was changed.
+		/// </summary>
+		private void UpdateName(PasswordLaunchableItem item)
+		{
+			PasswordStore store = PasswordStoresCombo.SelectedItem as PasswordStore;
+			if (store != null)
+				item.Name = store.BuildName(item);
 		}
 
 		private void AddStore()
@@ -629,12 +640,18 @@ namespace AlneNex.SlimKeys.SlimLaunch
 				{
 					PasswordTreeNode itemNode = e.Node as PasswordTreeNode;
 					if (itemNode != null)
+					{
 						itemNode.Item.Title = e.Label;
+						UpdateName(itemNode.Item);
+					}
 				}
 				else
 				{
 					foreach (PasswordTreeNode itemNode in categoryNode.Nodes)
+					{
 						itemNode.Item.Category = e.Label;
+						UpdateName(itemNode.Item);
+					}
 				}
 			}
 			else
@@ -700,6 +717,7 @@ namespace AlneNex.SlimKeys.SlimLaunch
 					{
 						node.Remove();
 						node.Item.Category = destCategoryNode.Text;
+						UpdateName(node.Item);
 						this.AddItem(node.Item, true);
 					}
 					else
@@ -709,6 +727,7 @@ namespace AlneNex.SlimKeys.SlimLaunch
 						{
 							PasswordLaunchableItem newItem = node.Item.Clone(store);
 							newItem.Category = destCategoryNode.Text;
+							newItem.Name = store.BuildName(newItem);
 							store.Passwords.Add(newItem);
 							AddItem(newItem, true);
 						}
