@@ -269,7 +269,7 @@ namespace AlneNex.SlimKeys.SlimLaunch
                 m_sources.Remove(source);
                 source.Dispose();
             }
-            // The hot keys window keeps its editor after Apply, so the same sources may come again.
+            // An editor applied twice hands the same sources again.
             foreach (ILaunchableItemSource source in editor.AddedSources)
             {
                 if (!m_sources.Contains(source))
