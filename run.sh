@@ -7,6 +7,7 @@ set -e
 cd "$(dirname "$0")"
 export LD_LIBRARY_PATH="$PWD/bin${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
 export MONO_IOMAP=all
+export MONO_WINFORMS_XIM_STYLE=disabled
 
 build() {
     dotnet build slimKEYS.slnx -nologo -v q -clp:ErrorsOnly

@@ -280,6 +280,7 @@ namespace CoreTestPlugIn {
             Assert.False(OpenSlimKeysHotKeyHandlerProvider.GlobalInstance.StartMinimized);
             Assert.Contains("<StartMinimized>False</StartMinimized>", SavedConfig());
             Assert.Contains("<WindowOpacity>80</WindowOpacity>", SavedConfig());
+            Assert.Equal(0.8, form.Opacity, 2);
         }
 
         [Fact]

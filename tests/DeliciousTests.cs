@@ -155,8 +155,10 @@ namespace AlneNex.SlimKeys.Tests
         }
 
         [Fact]
-        public void SetupAsksForAccountAndAddsSlimLaunchHotKeyWithTheSource()
+        public void SetupAsksForAccountAndAddsSlimLaunchHotKeyWithTheSourceUpdated()
         {
+            WritePosts(Example, Tools);
+            UseStandIn();
             WithEditForm(() => Provider.Setup(false), form =>
             {
                 TextBox[] boxes = form.Controls.OfType<TextBox>().ToArray();
@@ -167,6 +169,13 @@ namespace AlneNex.SlimKeys.Tests
             DeliciousSource source = (DeliciousSource)((ILaunchableItemSourceHandler)Manager.Added).Sources.Single();
             Assert.Equal("alice", source.UserName);
             Assert.True(source.HasPassword);
+            // The update's replies come back through the dialog's WinForms context.
+            for (int wait = 0; wait < 200 && Names(source).Length == 0; wait++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+            Assert.Equal(new[] { "dev tools : Mono Project", "news : Example Domain" }, Names(source));
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+// Part of the web-service stand-in (see Server.cs); not part of slimKEYS.
 using System.IO;
 using System.Net;
 

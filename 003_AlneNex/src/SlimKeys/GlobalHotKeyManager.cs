@@ -685,6 +685,7 @@ namespace AlneNex.SlimKeys
 			{
 				form.BackColor = PrimaryBackColor;
 				form.ForeColor = PrimaryForeColor;
+				form.Opacity = WindowOpacity;
 				BaseGradientForm gradientForm = form as BaseGradientForm;
 				if (gradientForm != null)
 				{

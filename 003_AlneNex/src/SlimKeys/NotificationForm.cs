@@ -104,8 +104,8 @@ namespace AlneNex.SlimKeys
 
             autoHideTimer.Enabled = autoHide;
             opacityTimer.Enabled = animate;
-            Opacity = animate ? 0 : 1;
             GlobalHotKeyManager.Instance.UpdateColors(this);
+            Opacity = animate ? 0 : 1;
             Show();
         }
 

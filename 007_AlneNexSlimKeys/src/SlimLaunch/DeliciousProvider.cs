@@ -240,6 +240,7 @@ namespace AlneNex.SlimKeys.SlimLaunch
 					HotKeyHandler handler = provider.CreateInstance();
 					ILaunchableItemSourceHandler launchHandler = handler as ILaunchableItemSourceHandler;
 					launchHandler.Sources.Add(source);
+					source.StartUpdate();
 
 					// Default hotkey is Win+Ctrl+D; with editHotKey the user may change it, and
 					// cancelling disposes the handler instead of adding it.
