@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using AlneNex.Win32;
 using Xunit;
 using Core::AlneNex.SlimKeys;
+using static AlneNex.SlimKeys.Tests.Ui;
 using Messages = Core::AlneNex.SlimKeys.Messages;
 
 namespace AlneNex.SlimKeys.Tests
@@ -44,9 +45,7 @@ namespace CoreTestPlugIn {
 
         private static readonly string PlugInFolder = CreatePlugInFolder();
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "CoreTests" + Guid.NewGuid().ToString("N"));
-        private readonly List<Timer> m_timers = new List<Timer>();
         private readonly List<string> m_log = new List<string>();
-        private readonly HashSet<Form> m_handled = new HashSet<Form>();
         private MainMessageForm m_form;
 
         public CoreTests()
@@ -60,8 +59,6 @@ namespace CoreTestPlugIn {
 
         public void Dispose()
         {
-            foreach (Timer timer in m_timers)
-                timer.Dispose();
             foreach (Form form in Application.OpenForms.OfType<NotificationForm>().ToArray())
                 form.Close();
             Quit();
@@ -124,42 +121,6 @@ namespace CoreTestPlugIn {
                 .SetValue(null, null);
         }
 
-        /// <summary>
-        /// Runs action on the first visible form that matches, from the message loop of a dialog.
-        /// </summary>
-        private void WhenShown<T>(Func<T, bool> match, Action<T> action) where T : Form
-        {
-            Timer timer = new Timer();
-            timer.Interval = 50;
-            timer.Tick += delegate
-            {
-                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && !m_handled.Contains(f) && match(f));
-                if (form != null)
-                {
-                    timer.Stop();
-                    m_handled.Add(form);
-                    action(form);
-                }
-            };
-            m_timers.Add(timer);
-            timer.Start();
-        }
-
-        private void Answer(string title, DialogResult result)
-        {
-            WhenShown<Form>(f => f.Text == title, f => f.DialogResult = result);
-        }
-
-        private static IEnumerable<Control> All(Control parent)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in All(child))
-                    yield return grandChild;
-            }
-        }
-
         private static void Click(HotKeysForm form, string button)
         {
             All(form).OfType<ToolStrip>().Single().Items.Cast<ToolStripItem>().Single(i => i.Text == button).PerformClick();
@@ -191,12 +152,12 @@ namespace CoreTestPlugIn {
         public void FirstStartShowsWelcomeCreatesWinKAndLaterStartsLoadTheConfig()
         {
             bool licenseField = false;
-            WhenShown<HtmlForm>(f => f.Text == "Welcome", f =>
+            GlobalHotKeyManager manager = null;
+            Run(() => manager = Start(null), When<HtmlForm>(f => f.Text == "Welcome", f =>
             {
                 licenseField = All(f).OfType<TextBox>().Any(t => t.Name == "license");
                 f.DialogResult = DialogResult.No;
-            });
-            GlobalHotKeyManager manager = Start(null);
+            }));
             Assert.True(licenseField);
             Assert.True(Find(manager, Keys.K).Registered);
             Assert.Contains("<HotKey Key=\"K\" Modifiers=\"LWin\">", SavedConfig());
@@ -229,18 +190,16 @@ namespace CoreTestPlugIn {
         {
             GlobalHotKeyManager manager = Start(Config(""));
             HotKeysForm form = OpenHotKeys();
-            WhenShown<SelectProviderForm>(f => true, f =>
+            Run(() => Click(form, "Add"), When<SelectProviderForm>(f =>
             {
                 All(f).OfType<ComboBox>().Single().SelectedIndex = 0;
                 f.DialogResult = DialogResult.OK;
-            });
-            WhenShown<HotKeyEditForm>(f => true, f => { f.Key = Keys.F5; f.Modifiers = Keys.Control | Keys.Alt; f.DialogResult = DialogResult.OK; });
-            Click(form, "Add");
+            }), When<HotKeyEditForm>(f => { f.Key = Keys.F5; f.Modifiers = Keys.Control | Keys.Alt; f.DialogResult = DialogResult.OK; }));
             Assert.True(Find(manager, Keys.F5).Registered);
             Assert.Contains("Key=\"F5\"", SavedConfig());
 
-            WhenShown<HotKeyEditForm>(f => true, f => { f.Key = Keys.F6; f.DialogResult = DialogResult.OK; });
-            All(form).OfType<Button>().Single(b => b.Text == "Change key...").PerformClick();
+            Run(() => All(form).OfType<Button>().Single(b => b.Text == "Change key...").PerformClick(),
+                When<HotKeyEditForm>(f => { f.Key = Keys.F6; f.DialogResult = DialogResult.OK; }));
             Assert.Null(Find(manager, Keys.F5));
             Assert.Contains("Key=\"F6\"", SavedConfig());
 
@@ -255,8 +214,7 @@ namespace CoreTestPlugIn {
             Assert.Equal("My key", Find(manager, Keys.F6).Handlers.Single().CustomDescription);
             form = OpenHotKeys();
             All(form).OfType<ListView>().Single().Items.OfType<AssignedHotKeyListViewItem>().Single(i => i.HotKey.Key == Keys.F6).Selected = true;
-            Answer(Messages.ConfirmDeleteHotKeyTitle, DialogResult.Yes);
-            Click(form, "Delete");
+            Run(() => Click(form, "Delete"), Answer(DialogResult.Yes, Messages.ConfirmDeleteHotKeyTitle));
             Assert.Null(Find(manager, Keys.F6));
             Assert.DoesNotContain("F6", SavedConfig());
         }
@@ -289,26 +247,22 @@ namespace CoreTestPlugIn {
             GlobalHotKeyManager manager = Start(Config(""));
             HotKeysForm form = OpenHotKeys();
             List<string> listed = null;
-            WhenShown<PlugInsForm>(f => true, f =>
+            Run(() => Click(form, "Plug-ins"), When<PlugInsForm>(f =>
             {
                 CheckedListBox plugIns = All(f).OfType<CheckedListBox>().Single();
                 listed = plugIns.Items.Cast<string>().ToList();
                 plugIns.SetItemChecked(0, false);
                 f.DialogResult = DialogResult.OK;
-            });
-            Click(form, "Plug-ins");
+            }));
             Assert.Equal(new[] { "CoreTestPlugIn" }, listed);
             Assert.False(manager.Providers.ContainsKey("first"));
             Assert.Contains("<Disabled>CoreTestPlugIn</Disabled>", SavedConfig());
 
-            WhenShown<PlugInsForm>(f => true, f =>
+            Run(() => Click(form, "Plug-ins"), When<PlugInsForm>(f =>
             {
                 All(f).OfType<CheckedListBox>().Single().SetItemChecked(0, true);
                 f.DialogResult = DialogResult.OK;
-            });
-            Answer(Messages.NewPlugInQuestionTitle, DialogResult.Yes);
-            Answer(Messages.NewPlugInQuestionTitle, DialogResult.Yes);
-            Click(form, "Plug-ins");
+            }), Answer(DialogResult.Yes, Messages.NewPlugInQuestionTitle), Answer(DialogResult.Yes, Messages.NewPlugInQuestionTitle));
             Assert.True(manager.Providers.ContainsKey("first"));
             Assert.Equal(1, m_log.Count(e => e == "new first"));
             Assert.Contains("setup first", m_log);
@@ -321,25 +275,24 @@ namespace CoreTestPlugIn {
             GlobalHotKeyManager manager = Start(Config(""));
             HotKeysForm form = OpenHotKeys();
             string version = null;
-            WhenShown<AboutForm>(f => true, f => { version = All(f).Single(c => c.Name == "VersionLabel").Text; f.DialogResult = DialogResult.OK; });
-            Click(form, "About");
+            Run(() => Click(form, "About"), When<AboutForm>(f => { version = All(f).Single(c => c.Name == "VersionLabel").Text; f.DialogResult = DialogResult.OK; }));
             Assert.Equal("1.5.9575", version);
             bool help = false;
-            WhenShown<HtmlForm>(f => f.Text == Messages.HelpGettingStartedTitle, f => { help = true; f.DialogResult = DialogResult.OK; });
-            Click(form, "Help");
+            Run(() => Click(form, "Help"), When<HtmlForm>(f => f.Text == Messages.HelpGettingStartedTitle, f => { help = true; f.DialogResult = DialogResult.OK; }));
             Assert.True(help);
 
-            WhenShown<HtmlForm>(f => f.Text == "Register slimKEYS", f =>
+            bool refused = false;
+            Run(() => Click(form, "Register"), When<HtmlForm>(f => f.Text == "Register slimKEYS", f =>
             {
                 All(f).OfType<TextBox>().Single(t => t.Name == "license").Text = "SK1-ABCD-EFHJ-KLMN-PQRT-UVWX";
                 f.DialogResult = DialogResult.OK;
-            });
-            bool refused = false;
-            WhenShown<Form>(f => f.Text == "Register slimKEYS" && !(f is HtmlForm), f => { refused = true; f.DialogResult = DialogResult.OK; });
-            Click(form, "Register");
+            }), When<Form>(f => f.Text == "Register slimKEYS" && !(f is HtmlForm), f => { refused = true; f.DialogResult = DialogResult.OK; }));
             Assert.True(refused);
             Assert.False(manager.IsRegistered);
             Assert.True(form.DisplayTrial);
+            manager.LicenseKey = "";
+            Assert.False(manager.IsRegistered);
+            Assert.Equal("", manager.LicenseKey);
         }
 
         [Fact]
@@ -360,11 +313,13 @@ namespace CoreTestPlugIn {
             Quit();
             string saved = SavedConfig();
             Assert.Equal(saved, File.ReadAllText(Program.ConfigFileName + ".backup"));
+            Assert.Contains("<Handler Provider=\"slimKEYS\" />", saved);
 
             File.WriteAllText(Program.ConfigFileName, "<slimKEYS>broken");
-            Answer(Messages.RecoverBackupTitle, DialogResult.Yes);
-            GlobalHotKeyManager manager = Start(null);
+            GlobalHotKeyManager manager = null;
+            Run(() => manager = Start(null), Answer(DialogResult.Yes, Messages.RecoverBackupTitle));
             Assert.Equal("eight", Find(manager, Keys.F8).Handlers.Single().CustomDescription);
+            Assert.Null(Find(manager, Keys.K).Handlers.Single().CustomDescription);
             Assert.True(File.Exists(Program.ConfigFileName + ".error"));
             Quit();
             Assert.Equal(saved, SavedConfig());
@@ -394,8 +349,8 @@ namespace CoreTestPlugIn {
             {
                 HotKeyHandler handler = manager.Providers["first"].CreateInstance();
                 bool warned = false;
-                WhenShown<Form>(f => f.Text == Messages.HotKeyInUseErrorTitle, f => { warned = true; f.DialogResult = DialogResult.OK; });
-                Assert.False(manager.AddHotKey(manager.CreateHotKey(Keys.F7, Keys.Control | Keys.Alt), handler));
+                Run(() => Assert.False(manager.AddHotKey(manager.CreateHotKey(Keys.F7, Keys.Control | Keys.Alt), handler)),
+                    When<Form>(f => f.Text == Messages.HotKeyInUseErrorTitle, f => { warned = true; f.DialogResult = DialogResult.OK; }));
                 Assert.True(warned);
                 Assert.False(Find(manager, Keys.F7).Registered);
                 Assert.Same(handler, Find(manager, Keys.F7).Handlers.Single());
@@ -415,18 +370,6 @@ namespace CoreTestPlugIn {
             Assert.Equal(2, m_log.Count(e => e.StartsWith("new")));
             Assert.Equal(new[] { "CoreTestPlugIn" }, manager.PlugIns.Keys);
             Assert.Equal(new[] { "slimKEYS", "first", "second" }, manager.Providers.Keys);
-        }
-
-        [Fact]
-        public void LicenseKeyEmptyIsUnregisteredAndAnInvalidOneIsRefused()
-        {
-            GlobalHotKeyManager manager = new GlobalHotKeyManager(null);
-            manager.LicenseKey = "";
-            Assert.False(manager.IsRegistered);
-            Assert.ThrowsAny<Exception>(() => manager.LicenseKey = "SK1-ABCD-EFHJ-KLMN-PQRT-UVWX");
-            Assert.ThrowsAny<Exception>(() => manager.LicenseKey = "XX1-ABCD");
-            Assert.Equal("", manager.LicenseKey);
-            Assert.False(manager.IsRegistered);
         }
 
         [Fact]

@@ -1,20 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
-using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
-using System.Web;
 using System.Windows.Forms;
-using System.Xml;
 using AlneNex.SlimKeys.SlimLaunch;
 using Xunit;
+using static AlneNex.SlimKeys.Tests.Ui;
 
 namespace AlneNex.SlimKeys.Tests
 {
@@ -57,25 +52,11 @@ namespace AlneNex.SlimKeys.Tests
             Provider = new DeliciousProvider(Manager);
             Manager.Providers.Add(new SlimLaunchHotKeyHandlerProvider(Manager));
             Manager.Providers.Add(Provider);
-
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Port = ((IPEndPoint)probe.LocalEndpoint).Port.ToString();
-            probe.Stop();
+            Port = FreePort().ToString();
             new WebServices.Server(new Dictionary<string, string> { { "port", Port }, { "bookmarks", Bookmarks }, { "user", "alice" }, { "password", "secret" } }).Start();
         }
 
-        /// <summary>
-        /// The setting as slimKEYS.exe.config gives it. On Mono the first use of HttpUtility puts
-        /// System.Web's configuration system in place, which keeps one AppSettings: it is set there.
-        /// </summary>
-        private static void UseStandIn()
-        {
-            HttpUtility.UrlEncode("a b");
-            NameValueCollection settings = ConfigurationManager.AppSettings;
-            typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(settings, false, null);
-            settings["slimLAUNCH.Delicious.ApiBaseUrl"] = "http://127.0.0.1:" + Port + "/v1/";
-        }
+        private static void UseStandIn() => SetAppSetting("slimLAUNCH.Delicious.ApiBaseUrl", "http://127.0.0.1:" + Port + "/v1/");
 
         private static void WritePosts(params string[] posts)
         {
@@ -110,49 +91,24 @@ namespace AlneNex.SlimKeys.Tests
             return source.Items.Select(i => i.Name).OrderBy(n => n).ToArray();
         }
 
-        private static string Save(ILaunchableItemSource source)
-        {
-            StringBuilder text = new StringBuilder();
-            using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { OmitXmlDeclaration = true }))
-            {
-                writer.WriteStartElement("Source");
-                source.SaveConfiguration(writer);
-                writer.WriteEndElement();
-            }
-            return text.ToString();
-        }
+        private static string Save(ILaunchableItemSource source) => Ui.Save(source.SaveConfiguration).OuterXml;
 
         private static DeliciousSource Load(string configuration)
         {
-            XmlDocument document = new XmlDocument();
-            document.LoadXml(configuration);
             DeliciousSource source = (DeliciousSource)((ILaunchableItemProvider)Provider).CreateSource();
-            Assert.True(((ILaunchableItemSource)source).LoadConfiguration(document.DocumentElement));
+            Assert.True(((ILaunchableItemSource)source).LoadConfiguration(Xml(configuration)));
             return source;
         }
 
         /// <summary>
         /// Runs `run` while the source dialog is answered by `fill` and OK.
         /// </summary>
-        private static void WithEditForm(Action run, Action<EditDeliciousSourceForm> fill)
-        {
-            bool answered = false;
-            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 })
+        private static void WithEditForm(Action run, Action<EditDeliciousSourceForm> fill) =>
+            Run(run, When<EditDeliciousSourceForm>(form =>
             {
-                timer.Tick += delegate
-                {
-                    EditDeliciousSourceForm form = Application.OpenForms.OfType<EditDeliciousSourceForm>().FirstOrDefault(f => f.Visible);
-                    if (form == null || answered)
-                        return;
-                    answered = true;
-                    fill(form);
-                    form.AcceptButton.PerformClick();
-                };
-                timer.Start();
-                run();
-            }
-            Assert.True(answered);
-        }
+                fill(form);
+                form.AcceptButton.PerformClick();
+            }));
 
         [Fact]
         public void SetupAsksForAccountAndAddsSlimLaunchHotKeyWithTheSourceUpdated()

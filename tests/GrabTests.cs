@@ -1,85 +1,29 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
-using System.Configuration;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
 using AlneNex.SlimKeys.SlimGrab;
 using Xunit;
+using static AlneNex.SlimKeys.Tests.Ui;
 
 namespace AlneNex.SlimKeys.Tests
 {
-    internal class GrabHotKey : HotKey
-    {
-        private readonly Keys m_key, m_modifiers;
-        public GrabHotKey(Keys key, Keys modifiers) { m_key = key; m_modifiers = modifiers; }
-        public override Keys Key { get { return m_key; } }
-        public override Keys Modifiers { get { return m_modifiers; } }
-        public override bool Active { get { return true; } }
-    }
-
     /// <summary>A manager that keeps the hot keys the providers register (slimGRAB, slimPASTE).</summary>
     internal class GrabManager : TestManager
     {
         public List<KeyValuePair<HotKey, HotKeyHandler>> HotKeys = new List<KeyValuePair<HotKey, HotKeyHandler>>();
-        public override HotKey CreateHotKey(Keys key, Keys modifiers) { return new GrabHotKey(key, modifiers); }
+        public override HotKey CreateHotKey(Keys key, Keys modifiers) { return new TestHotKey(key, modifiers); }
         public override bool AddHotKey(HotKey hotKey, HotKeyHandler handler, bool silent)
         {
             HotKeys.Add(new KeyValuePair<HotKey, HotKeyHandler>(hotKey, handler));
             return true;
         }
-    }
-
-    /// <summary>Drives modal forms from a timer; a failure closes the open forms and is rethrown by Check.</summary>
-    internal static class GrabUi
-    {
-        private static Exception s_failure;
-
-        public static void When<T>(Action<T> action) where T : Form => When(f => f is T, f => action((T)f));
-
-        public static void When(Func<Form, bool> match, Action<Form> action)
-        {
-            Timer timer = new Timer { Interval = 100 };
-            int ticks = 0;
-            timer.Tick += delegate
-            {
-                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && match(f));
-                if (form == null && ++ticks < 100) return;
-                timer.Dispose();
-                try
-                {
-                    if (form == null) throw new TimeoutException("the form did not show");
-                    action(form);
-                }
-                catch (Exception ex)
-                {
-                    s_failure = s_failure ?? ex;
-                    foreach (Form open in Application.OpenForms.Cast<Form>().ToArray()) open.Close();
-                }
-            };
-            timer.Start();
-        }
-
-        public static void Check()
-        {
-            Exception failure = s_failure;
-            s_failure = null;
-            if (failure != null) throw new Exception("in a dialog", failure);
-        }
-
-        public static void Call(Control control, string method, EventArgs args) =>
-            typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { args });
-
-        public static T Get<T>(object owner, string field) =>
-            (T)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
     }
 
     public class GrabTests
@@ -91,40 +35,25 @@ namespace AlneNex.SlimKeys.Tests
 
         private static WebServices.Server StartServer()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string port = ((IPEndPoint)probe.LocalEndpoint).Port.ToString();
-            probe.Stop();
             WebServices.Server server = new WebServices.Server(new Dictionary<string, string> {
-                { "port", port }, { "user", "alice" }, { "password", "secret" }, { "uploads", Uploads } });
+                { "port", FreePort().ToString() }, { "user", "alice" }, { "password", "secret" }, { "uploads", Uploads } });
             server.Start();
             return server;
         }
 
-        /// <summary>
-        /// Points the upload at the stand-in. Once System.Web is used (HtmlForm does), Mono keeps
-        /// one AppSettings collection, read-only, which is opened for the setting.
-        /// </summary>
-        private static void UseStandIn()
-        {
-            System.Web.HttpUtility.HtmlEncode("");
-            NameValueCollection settings = ConfigurationManager.AppSettings;
-            typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(settings, false, null);
-            settings["slimGRAB.TwitPicUploadUrl"] = Server.BaseAddress + "api/upload";
-        }
+        /// <summary>Points the upload at the stand-in.</summary>
+        private static void UseStandIn() => SetAppSetting("slimGRAB.TwitPicUploadUrl", Server.BaseAddress + "api/upload");
 
         /// <summary>Mono's Clipboard.GetImage gives nothing back; the image it serves is kept in XplatUIX11.</summary>
         private static Image ClipboardImage()
         {
             object data = typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("Clipboard", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            return Clipboard.GetImage() ?? GrabUi.Get<Image>(data, "image_source");
+            return Clipboard.GetImage() ?? Field<Image>(data, "image_source");
         }
 
         private static SlimGrabHotKeyHandler NewHandler() => (SlimGrabHotKeyHandler)Provider.CreateInstance();
 
-        private static Rectangle Current(Form overlay) => GrabUi.Get<GrabArea>(overlay, "m_currentArea").ClientArea;
-
-        private static void Key(Form overlay, Keys keys) => GrabUi.Call(overlay, "OnKeyDown", new KeyEventArgs(keys));
+        private static Rectangle Current(Form overlay) => Field<GrabArea>(overlay, "m_currentArea").ClientArea;
 
         private static bool TabTo(Form overlay, Rectangle area)
         {
@@ -133,7 +62,7 @@ namespace AlneNex.SlimKeys.Tests
         }
 
         private static void Mouse(Form overlay, string method, MouseButtons button, int x, int y) =>
-            GrabUi.Call(overlay, method, new MouseEventArgs(button, 1, x, y, 0));
+            Call(overlay, method, new MouseEventArgs(button, 1, x, y, 0));
 
         private static void Drag(Form overlay, Rectangle area)
         {
@@ -153,15 +82,14 @@ namespace AlneNex.SlimKeys.Tests
                 Application.DoEvents();
                 System.Threading.Thread.Sleep(300);
                 Application.DoEvents();
-                GrabUi.When<GrabSelectionForm>(overlay => action(overlay, target));
-                handler.OnHotKeyPressed(Manager, new HotKeyEventArgs(new GrabHotKey(Keys.PrintScreen, Keys.LWin)));
+                Run(() => handler.OnHotKeyPressed(Manager, new HotKeyEventArgs(new TestHotKey(Keys.PrintScreen, Keys.LWin))),
+                    When<GrabSelectionForm>(overlay => action(overlay, target)));
             }
-            GrabUi.Check();
         }
 
-        private static void SaveAs(int filterIndex, string file)
+        private static Step SaveAs(int filterIndex, string file)
         {
-            GrabUi.When(f => f.Text == "Save the selection", dialog =>
+            return When<Form>(f => f.Text == "Save the selection", dialog =>
             {
                 ComboBox[] combos = dialog.Controls.OfType<ComboBox>().Where(c => c.GetType() == typeof(ComboBox)).ToArray();
                 ComboBox filter = combos.First(c => c.Items.Count == 4);
@@ -238,8 +166,7 @@ namespace AlneNex.SlimKeys.Tests
             Grab(NewHandler(), (overlay, target) =>
             {
                 Assert.True(TabTo(overlay, target.Bounds));
-                SaveAs(2, file);
-                Key(overlay, Keys.S | Keys.Control | Keys.Alt);
+                Run(() => Key(overlay, Keys.S | Keys.Control | Keys.Alt), SaveAs(2, file));
             });
             using (Image saved = Image.FromFile(file + ".jpg"))
             {
@@ -256,7 +183,8 @@ namespace AlneNex.SlimKeys.Tests
             Grab(handler, (overlay, target) =>
             {
                 Drag(overlay, new Rectangle(10, 20, 64, 48));
-                GrabUi.When<CredentialsForm>(form =>
+                UseStandIn();
+                Run(() => Key(overlay, Keys.T | Keys.Control), When<CredentialsForm>(form =>
                 {
                     TextBox password = (TextBox)form.Controls["passwordTextBox"];
                     Assert.True(password.UseSystemPasswordChar || password.PasswordChar != '\0');
@@ -264,9 +192,7 @@ namespace AlneNex.SlimKeys.Tests
                     password.Text = "secret";
                     ((CheckBox)form.Controls["rememberPasswordCheckBox"]).Checked = true;
                     ((Button)form.AcceptButton).PerformClick();
-                });
-                UseStandIn();
-                Key(overlay, Keys.T | Keys.Control);
+                }));
             });
             string url = Clipboard.GetText();
             Assert.StartsWith(Server.BaseAddress + "media/", url);
@@ -295,12 +221,10 @@ namespace AlneNex.SlimKeys.Tests
             Assert.True(handler.RememberPassword);
 
             List<string> titles = new List<string>();
-            GrabUi.When<HtmlForm>(form => { titles.Add(form.Text); form.Close(); });
-            Assert.True(handler.ShowHelp(""));
+            Action<HtmlForm> close = form => { titles.Add(form.Text); form.Close(); };
+            Run(() => Assert.True(handler.ShowHelp("")), When(close));
             Assert.False(handler.ShowHelp("other"));
-            GrabUi.When<HtmlForm>(form => { titles.Add(form.Text); form.Close(); });
-            Assert.True(Provider.Setup(true));
-            GrabUi.Check();
+            Run(() => Assert.True(Provider.Setup(true)), When(close));
             Assert.Equal(new[] { "slimGRAB Help", "Welcome!" }, titles);
         }
 
@@ -315,7 +239,7 @@ namespace AlneNex.SlimKeys.Tests
                 main.ChildGrabAreas.Add(new GrabArea(main, IntPtr.Zero, new Rectangle(10, 10, 50, 50)));
                 main.ChildGrabAreas.Add(new GrabArea(main, IntPtr.Zero, new Rectangle(30, 30, 50, 50)));
                 List<Rectangle> seen = new List<Rectangle>();
-                GrabUi.When<GrabSelectionForm>(form =>
+                Run(() => overlay.ShowDialog(null, main), When<GrabSelectionForm>(form =>
                 {
                     foreach (Keys key in new[] { Keys.Tab | Keys.Shift, Keys.Tab, Keys.Add, Keys.Subtract })
                     {
@@ -333,9 +257,7 @@ namespace AlneNex.SlimKeys.Tests
                     Mouse(form, "OnMouseMove", MouseButtons.Left, 40, 80);
                     seen.Add(Current(form));
                     Key(form, Keys.Escape);
-                });
-                overlay.ShowDialog(null, main);
-                GrabUi.Check();
+                }));
                 Rectangle all = new Rectangle(0, 0, 200, 100), a = new Rectangle(10, 10, 50, 50), b = new Rectangle(30, 30, 50, 50);
                 Assert.Equal(new[] { b, all, all, all, a, b, all, all, new Rectangle(40, 50, 61, 31) }, seen);
             }
@@ -355,9 +277,7 @@ namespace AlneNex.SlimKeys.Tests
                 ImageFormat[] formats = { ImageFormat.Png, ImageFormat.Jpeg, ImageFormat.Bmp, ImageFormat.Gif };
                 for (int i = 0; i < 4; i++)
                 {
-                    SaveAs(i + 1, Path.Combine(folder, names[i]));
-                    area.SaveSelection(0);
-                    GrabUi.Check();
+                    Run(() => area.SaveSelection(0), SaveAs(i + 1, Path.Combine(folder, names[i])));
                     using (Image file = Image.FromFile(Path.Combine(folder, saved[i])))
                     {
                         Assert.Equal(formats[i].Guid, file.RawFormat.Guid);
@@ -367,18 +287,17 @@ namespace AlneNex.SlimKeys.Tests
             }
         }
 
-        private static byte[] Post(SlimGrabHotKeyHandler handler, byte[] data, string password)
+        private static byte[] Post(SlimGrabHotKeyHandler handler, byte[] data, string password, Action<CredentialsForm> before = null)
         {
-            GrabUi.When<CredentialsForm>(form =>
+            Clipboard.Clear();
+            UseStandIn();
+            Run(() => handler.UploadImageToTwitPic(data), When<CredentialsForm>(form =>
             {
+                before?.Invoke(form);
                 form.Controls["userNameTextBox"].Text = "alice";
                 if (password != null) form.Controls["passwordTextBox"].Text = password;
                 ((Button)form.AcceptButton).PerformClick();
-            });
-            Clipboard.Clear();
-            UseStandIn();
-            handler.UploadImageToTwitPic(data);
-            GrabUi.Check();
+            }));
             string url = Clipboard.ContainsText() ? Clipboard.GetText() : null;
             return url == null ? null : File.ReadAllBytes(Path.Combine(Uploads, Path.GetFileName(url)));
         }
@@ -394,35 +313,22 @@ namespace AlneNex.SlimKeys.Tests
             Assert.Equal(data, Post(handler, data, "secret"));
         }
 
-        private static XmlNode Save(HotKeyHandler handler)
-        {
-            XmlDocument document = new XmlDocument();
-            using (XmlWriter writer = document.CreateNavigator().AppendChild())
-            {
-                writer.WriteStartElement("Handler");
-                handler.SaveConfiguration(writer);
-                writer.WriteEndElement();
-            }
-            return document.DocumentElement;
-        }
-
         [Fact]
         public void PasswordIsSavedOnlyWhenRememberedAndThenNeedsNoRetyping()
         {
             SlimGrabHotKeyHandler handler = NewHandler();
             Assert.NotNull(Post(handler, new byte[] { 1, 2 }, "secret"));
-            XmlNode saved = Save(handler);
+            XmlNode saved = Save(handler.SaveConfiguration);
             Assert.Equal("alice", saved["UserName"].InnerText);
             Assert.Null(saved["Password"]);
 
             ((IWindowsFormsEditor)handler).ApplyPropertyEditor(new SlimGrabHotKeyHandlerPropertyEditor { CopyUrlToClipboard = true, OpenWebPage = true, RememberPassword = true });
-            saved = Save(handler);
+            saved = Save(handler.SaveConfiguration);
             Assert.DoesNotContain("secret", saved.OuterXml);
             SlimGrabHotKeyHandler loaded = NewHandler();
             loaded.LoadConfiguration(saved);
             string shownPassword = null;
-            GrabUi.When<CredentialsForm>(form => shownPassword = form.Controls["passwordTextBox"].Text);
-            Assert.Equal(new byte[] { 3 }, Post(loaded, new byte[] { 3 }, null));
+            Assert.Equal(new byte[] { 3 }, Post(loaded, new byte[] { 3 }, null, form => shownPassword = form.Controls["passwordTextBox"].Text));
             Assert.Equal("**********", shownPassword);
         }
 
@@ -433,15 +339,13 @@ namespace AlneNex.SlimKeys.Tests
             handler.CustomDescription = "grab";
             ((IWindowsFormsEditor)handler).ApplyPropertyEditor(new SlimGrabHotKeyHandlerPropertyEditor { CopyUrlToClipboard = false, OpenWebPage = false, RememberPassword = true });
             SlimGrabHotKeyHandler loaded = NewHandler();
-            Assert.True(loaded.LoadConfiguration(Save(handler)));
+            Assert.True(loaded.LoadConfiguration(Save(handler.SaveConfiguration)));
             Assert.Equal("grab", loaded.CustomDescription);
             Assert.False(loaded.CopyUrlToClipboard || loaded.OpenWebPage);
             Assert.True(loaded.RememberPassword);
 
-            XmlDocument bad = new XmlDocument();
-            bad.LoadXml("<Handler><CopyUrlToClipboard>false</CopyUrlToClipboard><OpenWebPage>maybe</OpenWebPage><RememberPassword>true</RememberPassword></Handler>");
             loaded = NewHandler();
-            Assert.True(loaded.LoadConfiguration(bad.DocumentElement));
+            Assert.True(loaded.LoadConfiguration(Xml("<Handler><CopyUrlToClipboard>false</CopyUrlToClipboard><OpenWebPage>maybe</OpenWebPage><RememberPassword>true</RememberPassword></Handler>")));
             Assert.False(loaded.CopyUrlToClipboard);
             Assert.True(loaded.OpenWebPage);
             Assert.False(loaded.RememberPassword);

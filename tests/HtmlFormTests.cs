@@ -3,21 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
+using static AlneNex.SlimKeys.Tests.Ui;
 
 namespace AlneNex.SlimKeys.Tests
 {
     public class HtmlFormTests
     {
-        private static IEnumerable<Control> All(Control parent)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in All(child))
-                    yield return grandChild;
-            }
-        }
-
         [Fact]
         public void LinkRaisesNavigatingAndOkReturnsInputValues()
         {
@@ -30,8 +21,7 @@ namespace AlneNex.SlimKeys.Tests
                 {
                     LinkLabel link = All(form).OfType<LinkLabel>().First(l => l.Links.Count > 0);
                     Assert.Equal("add a store", link.Text.Substring(link.Links[0].Start, link.Links[0].Length));
-                    link.GetType().GetMethod("OnLinkClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                        .Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
+                    Call(link, "OnLinkClicked", new LinkLabelLinkClickedEventArgs(link.Links[0]));
                     All(form).OfType<TextBox>().Single(t => t.Name == "license").Text = "typed";
                     All(form).OfType<SlimKeysButton>().Single(b => b.DialogResult == DialogResult.OK).PerformClick();
                 };

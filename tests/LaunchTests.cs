@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using System.Text;
 using System.Windows.Forms;
 using System.Xml;
 using AlneNex.SlimKeys.SlimLaunch;
 using Xunit;
+using static AlneNex.SlimKeys.Tests.Ui;
 
 namespace AlneNex.SlimKeys.Tests
 {
@@ -116,75 +115,15 @@ namespace AlneNex.SlimKeys.Tests
             return (LaunchTestItem)m_source.ItemList.Single(i => i.Name == name);
         }
 
-        private static T Find<T>(Control parent, string name) where T : Control
-        {
-            return (T)parent.Controls.Find(name, true).Single();
-        }
-
-        private static void Key(Control control, Keys keys)
-        {
-            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { new KeyEventArgs(keys) });
-        }
-
         private static string[] Listed(Form form)
         {
             return Find<ListBox>(form, "MatchingItemListBox").Items.Cast<LaunchableItem>().Select(i => i.Name).ToArray();
         }
 
-        private static KeyValuePair<Type, Action<Form>> On<T>(Action<T> action) where T : Form
-        {
-            return new KeyValuePair<Type, Action<Form>>(typeof(T), f => action((T)f));
-        }
-
-        /// <summary>
-        /// Runs `run`; each step acts, in turn, on the first shown dialog of its type. Each step
-        /// has its own timer, so a step may open the next dialog modally. Dialogs still open after
-        /// 10 s are closed, so a broken job fails instead of hanging.
-        /// </summary>
-        private static void WithDialogs(Action run, params KeyValuePair<Type, Action<Form>>[] steps)
-        {
-            int turn = 0;
-            List<Timer> timers = new List<Timer>();
-            for (int i = 0; i < steps.Length; i++)
-            {
-                int index = i;
-                Timer timer = new Timer();
-                timer.Interval = 50;
-                timer.Tick += delegate
-                {
-                    Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => !f.IsDisposed && f.Visible && steps[index].Key.IsInstanceOfType(f));
-                    if (turn != index || form == null)
-                        return;
-                    timer.Stop();
-                    turn++;
-                    steps[index].Value(form);
-                };
-                timers.Add(timer);
-            }
-            Timer watchdog = new Timer();
-            watchdog.Interval = 10000;
-            watchdog.Tick += delegate
-            {
-                foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
-                    form.Close();
-            };
-            timers.Add(watchdog);
-            timers.ForEach(t => t.Start());
-            try
-            {
-                run();
-            }
-            finally
-            {
-                timers.ForEach(t => t.Dispose());
-            }
-            Assert.Equal(steps.Length, turn);
-        }
-
         [Fact]
         public void HotKeyOpensLauncherThatRanksTypedMatchesAndEnterLaunchesEscCloses()
         {
-            WithDialogs(() => m_handler.OnHotKeyPressed(null, null), On<SlimLaunchForm>(form =>
+            Run(() => m_handler.OnHotKeyPressed(null, null), When<SlimLaunchForm>(form =>
             {
                 Assert.Equal(1, m_source.Pauses);
                 Find<TextBox>(form, "CommandTextBox").Text = "np";
@@ -196,7 +135,7 @@ namespace AlneNex.SlimKeys.Tests
             Assert.Equal(1, m_source.Resumes);
             Assert.Equal(1, m_source.LaunchesAtResume);
 
-            WithDialogs(() => m_handler.OnHotKeyPressed(null, null), On<SlimLaunchForm>(form =>
+            Run(() => m_handler.OnHotKeyPressed(null, null), When<SlimLaunchForm>(form =>
             {
                 Find<TextBox>(form, "CommandTextBox").Text = "calc";
                 Key(form, Keys.Escape);
@@ -207,13 +146,13 @@ namespace AlneNex.SlimKeys.Tests
         [Fact]
         public void AltEnterRemembersNewCommandThatRanksFirstAndCtrlXForgetsIt()
         {
-            WithDialogs(() => m_handler.OnHotKeyPressed(null, null),
-                On<SlimLaunchForm>(form =>
+            Run(() => m_handler.OnHotKeyPressed(null, null),
+                When<SlimLaunchForm>(form =>
                 {
                     Find<TextBox>(form, "CommandTextBox").Text = "ie";
                     Key(form, Keys.Enter | Keys.Alt);
                 }),
-                On<NewCommandForm>(form =>
+                When<NewCommandForm>(form =>
                 {
                     Find<TextBox>(form, "CommandTextBox").Text = "np";
                     form.AcceptButton.PerformClick();
@@ -221,7 +160,7 @@ namespace AlneNex.SlimKeys.Tests
             Assert.Equal("np", Item("Internet Explorer").LastLaunchCommand);
             Assert.Equal(1, Item("Internet Explorer").Launches);
 
-            WithDialogs(() => m_handler.OnHotKeyPressed(null, null), On<SlimLaunchForm>(form =>
+            Run(() => m_handler.OnHotKeyPressed(null, null), When<SlimLaunchForm>(form =>
             {
                 Find<TextBox>(form, "CommandTextBox").Text = "np";
                 Assert.Equal(new[] { "Internet Explorer", "Notepad" }, Listed(form));
@@ -239,7 +178,7 @@ namespace AlneNex.SlimKeys.Tests
             Item("Calculator").NoClone = true;
             foreach (string command in new[] { "calc", "note" })
             {
-                WithDialogs(() => m_handler.OnHotKeyPressed(null, null), On<SlimLaunchForm>(form =>
+                Run(() => m_handler.OnHotKeyPressed(null, null), When<SlimLaunchForm>(form =>
                 {
                     Find<TextBox>(form, "CommandTextBox").Text = command;
                     Key(form, Keys.Control | Keys.T);
@@ -262,10 +201,13 @@ namespace AlneNex.SlimKeys.Tests
         [Fact]
         public void InsInLauncherAddsSourceThroughSelectProviderFormAndItsDialog()
         {
-            WithDialogs(() => m_handler.OnHotKeyPressed(null, null),
-                On<SlimLaunchForm>(form => Key(form, Keys.Insert)),
-                On<SelectProviderForm>(form => form.AcceptButton.PerformClick()),
-                On<SlimLaunchForm>(form => Key(form, Keys.Escape)));
+            Run(() => m_handler.OnHotKeyPressed(null, null),
+                When<SlimLaunchForm>(form =>
+                {
+                    Key(form, Keys.Insert);
+                    Key(form, Keys.Escape);
+                }),
+                When<SelectProviderForm>(form => form.AcceptButton.PerformClick()));
             LaunchTestSource added = m_items.Created.Last();
             Assert.Equal(1, added.Edits);
             Assert.Same(added, m_handler.Sources.Last());
@@ -283,8 +225,8 @@ namespace AlneNex.SlimKeys.Tests
                     host.Controls.Add(editor);
                     host.Show();
                     ListView list = Find<ListView>(editor, "LaunchSourcesListView");
-                    WithDialogs(() => Find<Button>(editor, "addSourceButton").PerformClick(),
-                        On<SelectProviderForm>(form => form.AcceptButton.PerformClick()));
+                    Run(() => Find<Button>(editor, "addSourceButton").PerformClick(),
+                        When<SelectProviderForm>(form => form.AcceptButton.PerformClick()));
                     list.Items[list.Items.Count - 1].Selected = false;
                     list.Items[0].Selected = true;
                     Find<Button>(editor, "editSourceButton").PerformClick();
@@ -315,9 +257,9 @@ namespace AlneNex.SlimKeys.Tests
             List<string> titles = new List<string>();
             SlimLaunchThisHotKeyHandlerProvider thisProvider = SlimLaunchThisHotKeyHandlerProvider.Instance ?? new SlimLaunchThisHotKeyHandlerProvider(m_manager);
             Action<HtmlForm> close = form => { titles.Add(form.Text); form.Close(); };
-            WithDialogs(() => Assert.True(m_handler.ShowHelp(null)), On(close));
-            WithDialogs(() => Assert.True(m_handler.Provider.Setup(true)), On(close));
-            WithDialogs(() => Assert.True(thisProvider.ShowHelp(null)), On(close));
+            Run(() => Assert.True(m_handler.ShowHelp(null)), When(close));
+            Run(() => Assert.True(m_handler.Provider.Setup(true)), When(close));
+            Run(() => Assert.True(thisProvider.ShowHelp(null)), When(close));
             Assert.Equal(new[] { "Getting started with slimLAUNCH", "Welcome to slimLAUNCH", "Getting started with slimLAUNCH" }, titles);
             Assert.False(m_handler.ShowHelp("12345"));
         }
@@ -338,18 +280,9 @@ namespace AlneNex.SlimKeys.Tests
         {
             m_handler.LastLocation = new System.Drawing.Point(30, 40);
             m_handler.LastSize = new System.Drawing.Size(500, 300);
-            StringBuilder xml = new StringBuilder();
-            using (XmlWriter writer = XmlWriter.Create(xml))
-            {
-                writer.WriteStartElement("Handler");
-                m_handler.SaveConfiguration(writer);
-                writer.WriteEndElement();
-            }
-            XmlDocument document = new XmlDocument();
-            document.LoadXml(xml.ToString().Replace("</Sources>", "<Source Provider=\"Not.Installed\"><Tag>x</Tag></Source></Sources>"));
-
+            string xml = Save(m_handler.SaveConfiguration).OuterXml;
             SlimLaunchHotKeyHandler loaded = (SlimLaunchHotKeyHandler)m_handler.Provider.CreateInstance();
-            Assert.True(loaded.LoadConfiguration(document.DocumentElement));
+            Assert.True(loaded.LoadConfiguration(Xml(xml.Replace("</Sources>", "<Source Provider=\"Not.Installed\"><Tag>x</Tag></Source></Sources>"))));
             LaunchTestSource source = (LaunchTestSource)loaded.Sources.Single();
             Assert.Equal("one", source.Tag);
             Assert.Equal(new[] { "Internet Explorer", "Notepad", "Calculator" }, source.ItemList.Select(i => i.Name));

@@ -10,13 +10,14 @@ using System.Xml;
 using AlneNex.SlimKeys.SlimLaunch;
 using AlneNex.Utils;
 using Xunit;
+using static AlneNex.SlimKeys.Tests.Ui;
 
 namespace AlneNex.SlimKeys.Tests
 {
     internal class PasswordsTestManager : LaunchTestManager
     {
         public List<string> HotKeys = new List<string>();
-        public override HotKey CreateHotKey(Keys key, Keys modifiers) { return new GrabHotKey(key, modifiers); }
+        public override HotKey CreateHotKey(Keys key, Keys modifiers) { return new TestHotKey(key, modifiers); }
         public override bool AddHotKey(HotKey hotKey, HotKeyHandler handler) { return AddHotKey(hotKey, handler, false); }
         public override bool AddHotKey(HotKey hotKey, HotKeyHandler handler, bool silent)
         {
@@ -55,18 +56,10 @@ namespace AlneNex.SlimKeys.Tests
         // Saves the provider's configuration and loads it into a new provider, as a restart.
         private XmlDocument Restart()
         {
-            StringBuilder xml = new StringBuilder();
-            using (XmlWriter writer = XmlWriter.Create(xml))
-            {
-                writer.WriteStartElement("Provider");
-                m_provider.SaveConfiguration(writer);
-                writer.WriteEndElement();
-            }
-            XmlDocument document = new XmlDocument();
-            document.LoadXml(xml.ToString());
+            XmlNode saved = Save(m_provider.SaveConfiguration);
             m_provider = NewProvider();
-            Assert.True(m_provider.LoadConfiguration(document.DocumentElement));
-            return document;
+            Assert.True(m_provider.LoadConfiguration(saved));
+            return saved.OwnerDocument;
         }
 
         // A store "Work" with a mail entry and a bank entry without a password.
@@ -90,100 +83,23 @@ namespace AlneNex.SlimKeys.Tests
             }
         }
 
-        private static T Find<T>(Control parent, string name) where T : Control { return (T)parent.Controls.Find(name, true).Single(); }
-
         private static void Click(Control parent, string name) { Find<Button>(parent, name).PerformClick(); }
-
-        private static void Call(object target, Type type, string method, params object[] args)
-        {
-            type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
-        }
-
-        private static KeyValuePair<Type, Action<Form>> When<T>(Action<T> act) where T : Form
-        {
-            return new KeyValuePair<Type, Action<Form>>(typeof(T), form => act((T)form));
-        }
-
-        // Answers the next message box (a form of Mono's own type).
-        private static KeyValuePair<Type, Action<Form>> Answer(DialogResult result)
-        {
-            return new KeyValuePair<Type, Action<Form>>(typeof(MessageBox).GetNestedType("MessageBoxForm", BindingFlags.NonPublic), form => form.DialogResult = result);
-        }
-
-        private static IEnumerable<Control> All(Control parent)
-        {
-            foreach (Control child in parent.Controls)
-                foreach (Control control in new[] { child }.Concat(All(child)))
-                    yield return control;
-        }
 
         private static TreeNode Node(TreeView tree, string text)
         {
             return tree.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>().Concat(new[] { n })).Single(n => n.Text == text);
         }
 
-        private static void Key(Form form, Keys keys) { Call(form, typeof(Control), "OnKeyDown", new KeyEventArgs(keys)); }
-
         // Reads the entries of a locked store, answering its main password prompts in turn.
         private static string[] Unlock(PasswordStore store, params string[] passwords)
         {
             string[] names = null;
-            Dialogs(() => names = store.Passwords.Select(i => i.Name).ToArray(), passwords.Select(p => When<MainPasswordForm>(form =>
+            Run(() => names = store.Passwords.Select(i => i.Name).ToArray(), passwords.Select(p => When<MainPasswordForm>(form =>
             {
                 Find<TextBox>(form, "PasswordTextBox").Text = p;
                 form.AcceptButton.PerformClick();
             })).ToArray());
             return names;
-        }
-
-        // Runs open; step n acts on the newest visible form of its type once step n-1 has acted.
-        // Each step has its own timer, so a step may handle nested dialogs. After a failed step,
-        // or 15 s, forms are closed and message boxes answered Yes; the failure is rethrown.
-        private static void Dialogs(Action open, params KeyValuePair<Type, Action<Form>>[] steps)
-        {
-            int next = 0;
-            Exception failure = null;
-            HashSet<Form> done = new HashSet<Form>();
-            Timer watchdog = new Timer();
-            watchdog.Interval = 15000;
-            watchdog.Tick += delegate
-            {
-                watchdog.Interval = 200;
-                foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
-                {
-                    if (form.GetType() == Answer(DialogResult.Yes).Key)
-                        form.DialogResult = DialogResult.Yes;
-                    else
-                        form.Close();
-                }
-            };
-            List<Timer> timers = new List<Timer> { watchdog };
-            foreach (KeyValuePair<Type, Action<Form>> step in steps)
-            {
-                int index = timers.Count - 1;
-                KeyValuePair<Type, Action<Form>> current = step;
-                Timer timer = new Timer();
-                timer.Interval = 40;
-                timer.Tick += delegate
-                {
-                    Form form = next != index ? null : Application.OpenForms.Cast<Form>()
-                        .LastOrDefault(f => f.Visible && current.Key.IsInstanceOfType(f) && !done.Contains(f));
-                    if (form == null)
-                        return;
-                    timer.Stop();
-                    done.Add(form);
-                    next++;
-                    try { current.Value(form); }
-                    catch (Exception e) { failure = failure ?? e; watchdog.Interval = 10; }
-                };
-                timers.Add(timer);
-            }
-            timers.ForEach(t => t.Start());
-            try { open(); }
-            finally { timers.ForEach(t => t.Dispose()); }
-            if (failure != null)
-                throw new Exception("Dialog step failed", failure);
-            Assert.Equal(steps.Length, next);
         }
 
         private void FillAddStoreForm(AddStoreForm form, string name, string file)
@@ -199,7 +115,7 @@ namespace AlneNex.SlimKeys.Tests
         [Fact]
         public void SetupCreatesStoreWithMainPasswordAndItsHotKeys()
         {
-            Dialogs(() => Assert.False(m_provider.Setup(false)), When<AddStoreForm>(form => FillAddStoreForm(form, "Default", "default.skps")));
+            Run(() => Assert.False(m_provider.Setup(false)), When<AddStoreForm>(form => FillAddStoreForm(form, "Default", "default.skps")));
 
             PasswordStore store = m_provider.Stores["Default"];
             Assert.True(File.Exists(store.Filename));
@@ -218,11 +134,11 @@ namespace AlneNex.SlimKeys.Tests
             foreach (bool ok in new[] { false, true })
             {
                 PasswordStore store = m_provider.Stores["Work"];
-                Dialogs(() => m_provider.CreateInstance().OnHotKeyPressed(null, null), When<EditPasswordStoresForm>(form =>
+                Run(() => m_provider.CreateInstance().OnHotKeyPressed(null, null), When<EditPasswordStoresForm>(form =>
                 {
                     TreeView tree = Find<TreeView>(form, "PasswordsTreeView");
                     tree.SelectedNode = Node(tree, "Mail");
-                    Dialogs(() => Click(form, "AddPasswordButton"), When<EditPasswordForm>(edit =>
+                    Run(() => Click(form, "AddPasswordButton"), When<EditPasswordForm>(edit =>
                     {
                         Assert.Equal("Web", Find<ComboBox>(edit, "CategoryCombo").Text);
                         Find<TextBox>(edit, "TitleTextBox").Text = "Shop";
@@ -230,23 +146,23 @@ namespace AlneNex.SlimKeys.Tests
                         edit.AcceptButton.PerformClick();
                     }));
                     tree.SelectedNode = Node(tree, "Mail");
-                    Dialogs(() => Click(form, "EditPasswordButton"), When<EditPasswordForm>(edit =>
+                    Run(() => Click(form, "EditPasswordButton"), When<EditPasswordForm>(edit =>
                     {
                         Find<ComboBox>(edit, "CategoryCombo").Text = "Post";
                         edit.AcceptButton.PerformClick();
                     }));
-                    Call(tree, typeof(TreeView), "OnAfterLabelEdit", new NodeLabelEditEventArgs(Node(tree, "Mail"), "Email"));
+                    Call(tree, "OnAfterLabelEdit", new NodeLabelEditEventArgs(Node(tree, "Mail"), "Email"));
                     System.Drawing.Rectangle money = Node(tree, "Money").Bounds;
                     System.Drawing.Point drop = tree.PointToScreen(new System.Drawing.Point(money.X + 2, money.Y + 2));
-                    Call(tree, typeof(Control), "OnDragDrop", new DragEventArgs(new DataObject(Node(tree, "Shop")), 0, drop.X, drop.Y, DragDropEffects.Move, DragDropEffects.Move));
+                    Call(tree, "OnDragDrop", new DragEventArgs(new DataObject(Node(tree, "Shop")), 0, drop.X, drop.Y, DragDropEffects.Move, DragDropEffects.Move));
                     tree.SelectedNode = Node(tree, "Bank");
-                    Dialogs(() => Click(form, "DeletePasswordButton"), Answer(DialogResult.Yes));
+                    Run(() => Click(form, "DeletePasswordButton"), Answer(DialogResult.Yes));
                     Assert.Equal(new[] { "Post : Email", "Money : Shop" }, store.Passwords.Select(i => i.Name));
                     Assert.Matches("^[a-zA-Z0-9]{8}$", PasswordOf(store.Passwords[1]));
                     if (ok)
                         Click(form, "okButton");
                     else
-                        Dialogs(() => Click(form, "cancelButton"), Answer(DialogResult.Yes));
+                        Run(() => Click(form, "cancelButton"), Answer(DialogResult.Yes));
                 }));
                 if (!ok)
                 {
@@ -262,9 +178,9 @@ namespace AlneNex.SlimKeys.Tests
         public void StoresEditorGeneratesPasswordsSetsNamingPatternChangesMainPasswordAndAddsAndDeletesStores()
         {
             PasswordStore store = NewStore();
-            Dialogs(() => m_provider.CreateInstance().OnHotKeyPressed(null, null), When<EditPasswordStoresForm>(form =>
+            Run(() => m_provider.CreateInstance().OnHotKeyPressed(null, null), When<EditPasswordStoresForm>(form =>
             {
-                Dialogs(() => Click(form, "passwordGenerationButton"), When<PasswordGenerationForm>(generation =>
+                Run(() => Click(form, "passwordGenerationButton"), When<PasswordGenerationForm>(generation =>
                 {
                     Find<NumericUpDown>(generation, "ComplexLengthUpDown").Value = 20;
                     Find<CheckBox>(generation, "ComplexWebSafeSymbolsCheck").Checked = true;
@@ -273,26 +189,26 @@ namespace AlneNex.SlimKeys.Tests
                 }));
                 TreeView tree = Find<TreeView>(form, "PasswordsTreeView");
                 tree.SelectedNode = Node(tree, "Bank");
-                Dialogs(() => Click(form, "EditPasswordButton"), When<EditPasswordForm>(edit =>
+                Run(() => Click(form, "EditPasswordButton"), When<EditPasswordForm>(edit =>
                 {
                     Click(edit, "ComplexButton");
                     edit.AcceptButton.PerformClick();
                 }));
-                Dialogs(() => Click(form, "namingPatternButton"), When<NamingPatternForm>(naming =>
+                Run(() => Click(form, "namingPatternButton"), When<NamingPatternForm>(naming =>
                 {
                     Find<ComboBox>(naming, "PatternCombo").Text = "<title> (<username>)";
                     naming.AcceptButton.PerformClick();
                 }));
-                Dialogs(() => Click(form, "changeMainPasswordButton"), When<ChangeMainPasswordForm>(change =>
+                Run(() => Click(form, "changeMainPasswordButton"), When<ChangeMainPasswordForm>(change =>
                 {
                     Find<TextBox>(change, "currentPasswordTextBox").Text = "main";
                     Find<TextBox>(change, "mainPasswordTextBox").Text = "new";
                     Find<TextBox>(change, "mainPasswordAgainTextBox").Text = "new";
                     change.AcceptButton.PerformClick();
                 }), Answer(DialogResult.OK));
-                Dialogs(() => Click(form, "AddStoreButton"), When<AddStoreForm>(add => FillAddStoreForm(add, "Home", "home.skps")));
+                Run(() => Click(form, "AddStoreButton"), When<AddStoreForm>(add => FillAddStoreForm(add, "Home", "home.skps")));
                 Assert.Equal(new[] { "Work", "Home" }, m_provider.Stores.Keys);
-                Dialogs(() => Click(form, "DeleteStoreButton"), Answer(DialogResult.Yes));
+                Run(() => Click(form, "DeleteStoreButton"), Answer(DialogResult.Yes));
                 Click(form, "okButton");
             }));
             Assert.Equal(new[] { "Work" }, m_provider.Stores.Keys);
@@ -332,7 +248,7 @@ namespace AlneNex.SlimKeys.Tests
             NewStore();
             SlimLaunchHotKeyHandler launcher = (SlimLaunchHotKeyHandler)m_manager.FindProvider("slimLAUNCH").CreateInstance();
             launcher.Sources.Add(new SlimLaunchPasswordsSource(m_provider, "Work"));
-            Action<string, Action<SlimLaunchForm>> launch = (command, act) => Dialogs(() => launcher.OnHotKeyPressed(null, null), When<SlimLaunchForm>(form =>
+            Action<string, Action<SlimLaunchForm>> launch = (command, act) => Run(() => launcher.OnHotKeyPressed(null, null), When<SlimLaunchForm>(form =>
             {
                 Find<TextBox>(form, "CommandTextBox").Text = command;
                 act(form);
@@ -345,7 +261,7 @@ namespace AlneNex.SlimKeys.Tests
                 Assert.Equal("bob", Clipboard.GetText());
                 Key(form, Keys.Control | Keys.E);
                 Assert.Equal("bob@example.com", Clipboard.GetText());
-                Dialogs(() => Key(form, Keys.Control | Keys.P), When<EditPasswordForm>(edit =>
+                Run(() => Key(form, Keys.Control | Keys.P), When<EditPasswordForm>(edit =>
                 {
                     Find<TextBox>(edit, "TitleTextBox").Text = "Post";
                     edit.AcceptButton.PerformClick();
@@ -365,13 +281,13 @@ namespace AlneNex.SlimKeys.Tests
         public void HelpPagesShowAndTheirAddLinkCreatesStoreWithChosenLauncherHotKey()
         {
             List<string> titles = new List<string>();
-            Dialogs(() => Assert.True(m_provider.ShowHelp(null)), When<HtmlForm>(page => { titles.Add(page.Text); page.Close(); }));
-            Dialogs(() => Assert.True(m_provider.Setup(true)), When<HtmlForm>(page =>
+            Run(() => Assert.True(m_provider.ShowHelp(null)), When<HtmlForm>(page => { titles.Add(page.Text); page.Close(); }));
+            Run(() => Assert.True(m_provider.Setup(true)), When<HtmlForm>(page =>
             {
                 titles.Add(page.Text);
                 LinkLabel link = All(page).OfType<LinkLabel>().Single(l => l.Links.Count > 0);
                 Assert.Equal("/add", link.Links[0].LinkData);
-                Dialogs(() => Call(link, typeof(LinkLabel), "OnLinkClicked", new LinkLabelLinkClickedEventArgs(link.Links[0])),
+                Run(() => Call(link, "OnLinkClicked", new LinkLabelLinkClickedEventArgs(link.Links[0])),
                     When<AddStoreForm>(add => FillAddStoreForm(add, "Home", "home.skps")));
                 page.Close();
             }));
@@ -437,9 +353,9 @@ namespace AlneNex.SlimKeys.Tests
             Action<string> import = xml =>
             {
                 File.WriteAllText(file, xml);
-                Dialogs(() => m_provider.CreateInstance().OnHotKeyPressed(null, null), When<EditPasswordStoresForm>(form =>
+                Run(() => m_provider.CreateInstance().OnHotKeyPressed(null, null), When<EditPasswordStoresForm>(form =>
                 {
-                    Dialogs(() => Click(form, "ImportButton"), When<Form>(dialog =>
+                    Run(() => Click(form, "ImportButton"), When<Form>(dialog =>
                     {
                         All(dialog).Last(c => c.GetType() == typeof(ComboBox)).Text = file;
                         All(dialog).OfType<Button>().Single(b => b.Text == "Open").PerformClick();

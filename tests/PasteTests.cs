@@ -6,6 +6,7 @@ using System.Threading;
 using System.Windows.Forms;
 using AlneNex.SlimKeys.SlimPaste;
 using Xunit;
+using static AlneNex.SlimKeys.Tests.Ui;
 
 namespace AlneNex.SlimKeys.Tests
 {
@@ -74,7 +75,7 @@ namespace AlneNex.SlimKeys.Tests
         private string Paste(string clipboard, Keys modifiers = Keys.LWin)
         {
             if (clipboard == null) Clipboard.Clear(); else Clipboard.SetText(clipboard);
-            m_handler.OnHotKeyPressed(m_manager, new HotKeyEventArgs(new GrabHotKey(Keys.V, modifiers)));
+            m_handler.OnHotKeyPressed(m_manager, new HotKeyEventArgs(new TestHotKey(Keys.V, modifiers)));
             for (int i = 0; i < 5; i++) { Application.DoEvents(); Thread.Sleep(50); }
             return m_box.Text;
         }
@@ -83,7 +84,7 @@ namespace AlneNex.SlimKeys.Tests
         public void WinVTypesTheClipboardIntoTheFocusedWindow()
         {
             Assert.False(m_provider.Setup(false));
-            GrabHotKey hotKey = (GrabHotKey)m_manager.HotKeys.Single().Key;
+            TestHotKey hotKey = (TestHotKey)m_manager.HotKeys.Single().Key;
             Assert.Equal(Keys.V, hotKey.Key);
             Assert.Equal(Keys.LWin, hotKey.Modifiers);
             Clipboard.SetText("first line\r\nsecond\nthird");
@@ -123,12 +124,9 @@ namespace AlneNex.SlimKeys.Tests
             Assert.Empty(m_manager.Alerts);
 
             string[] titles = new string[2];
-            GrabUi.When<HtmlForm>(form => { titles[0] = form.Text; form.Close(); });
-            Assert.True(((IHelpProvider)m_handler).ShowHelp(""));
+            Run(() => Assert.True(((IHelpProvider)m_handler).ShowHelp("")), When<HtmlForm>(form => { titles[0] = form.Text; form.Close(); }));
             Assert.False(m_provider.ShowHelp("other"));
-            GrabUi.When<HtmlForm>(form => { titles[1] = form.Text; form.Close(); });
-            Assert.True(m_provider.Setup(true));
-            GrabUi.Check();
+            Run(() => Assert.True(m_provider.Setup(true)), When<HtmlForm>(form => { titles[1] = form.Text; form.Close(); }));
             Assert.Equal(new[] { "slimPASTE Help", "Welcome!" }, titles);
         }
 

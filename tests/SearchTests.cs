@@ -1,38 +1,26 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.ComponentModel;
-using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using AlneNex.SlimKeys.SlimSearch;
 using Xunit;
+using static AlneNex.SlimKeys.Tests.Ui;
 
 namespace AlneNex.SlimKeys.Tests
 {
-    public class SearchTests : IDisposable
+    public class SearchTests
     {
-        private class SearchHotKey : HotKey
-        {
-            private Keys m_key, m_modifiers;
-            public SearchHotKey(Keys key, Keys modifiers) { m_key = key; m_modifiers = modifiers; }
-            public override Keys Key { get { return m_key; } }
-            public override Keys Modifiers { get { return m_modifiers; } }
-            public override bool Active { get { return true; } }
-        }
-
         /// <summary>Keeps the hot keys as "Modifiers+Key"; the hot-key editor answers Control+F8.</summary>
         private class SearchTestManager : TestManager
         {
             public List<string> HotKeys = new List<string>();
-            public override HotKey CreateHotKey(Keys key, Keys modifiers) { return new SearchHotKey(key, modifiers); }
+            public override HotKey CreateHotKey(Keys key, Keys modifiers) { return new TestHotKey(key, modifiers); }
             public override bool AddHotKey(HotKey hotKey, HotKeyHandler handler) { HotKeys.Add(hotKey.Modifiers + "+" + hotKey.Key); return true; }
             public override bool AddHotKey(HotKey hotKey, HotKeyHandler handler, bool silent) { return AddHotKey(hotKey, handler); }
             public override void RemoveHotKey(HotKey hotKey, HotKeyHandler handler) { HotKeys.Remove(hotKey.Modifiers + "+" + hotKey.Key); }
@@ -94,115 +82,18 @@ namespace AlneNex.SlimKeys.Tests
             return (SlimSearchHotKeyHandler)NewProvider(new SearchTestManager()).CreateInstance();
         }
 
-        private static IEnumerable<Control> All(Control parent)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in All(child))
-                    yield return grandChild;
-            }
-        }
-
-        private static T Find<T>(Control parent, string name) where T : Control
-        {
-            return All(parent).OfType<T>().Single(c => c.Name == name);
-        }
-
-        private static void Call(object target, Type type, string method, EventArgs args)
-        {
-            type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new object[] { args });
-        }
-
-        private static void Press(Control control, Keys keys)
-        {
-            Call(control, typeof(Control), "OnKeyDown", new KeyEventArgs(keys));
-        }
-
-        private static List<System.Windows.Forms.Timer> s_timers = new List<System.Windows.Forms.Timer>();
-
-        /// <summary>A test's waits that were not met end with it.</summary>
-        public void Dispose()
-        {
-            foreach (System.Windows.Forms.Timer timer in s_timers)
-                timer.Dispose();
-            s_timers.Clear();
-        }
-
-        /// <summary>Runs action on the first open form that matches, as soon as it is shown.</summary>
-        private static void WhenOpen(Func<Form, bool> match, Action<Form> action)
-        {
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
-            s_timers.Add(timer);
-            timer.Interval = 50;
-            timer.Tick += delegate
-            {
-                Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && match(f));
-                if (form == null)
-                    return;
-                timer.Dispose();
-                try
-                {
-                    action(form);
-                }
-                catch (Exception ex)
-                {
-                    s_failure = ex;
-                    form.Close();
-                }
-            };
-            timer.Start();
-        }
-
-        private static Exception s_failure;
-
-        /// <summary>Answers the next message box (Mono's buttons carry their answer as text).</summary>
-        private static void Answer(DialogResult result)
-        {
-            WhenOpen(f => f.GetType().Name == "MessageBoxForm",
-                f => All(f).OfType<Button>().First(b => b.Text == result.ToString()).PerformClick());
-        }
-
         /// <summary>Presses the handler's hot key, types text in the search window and presses key.</summary>
         private static List<string> Search(SlimSearchHotKeyHandler handler, string text, Keys key = Keys.Enter)
         {
             List<string> offered = new List<string>();
-            WhenOpen(f => f is SlimSearchForm, form =>
+            Run(() => handler.OnHotKeyPressed(null, null), When<SlimSearchForm>(form =>
             {
                 TextBox box = All(form).OfType<TextBox>().Single();
                 offered.AddRange(box.AutoCompleteCustomSource.Cast<string>());
                 box.Text = text;
-                Press(box, key);
-            });
-            s_failure = null;
-            handler.OnHotKeyPressed(null, null);
-            if (s_failure != null)
-                throw s_failure;
+                Key(box, key);
+            }));
             return offered;
-        }
-
-        /// <summary>
-        /// Once System.Web's encoder is used (HtmlForm uses it), Mono keeps one AppSettings collection,
-        /// read-only, which is opened for the setting; a null value removes it.
-        /// </summary>
-        private static void SetAppSetting(string key, string value)
-        {
-            System.Web.HttpUtility.HtmlEncode("");
-            NameValueCollection settings = ConfigurationManager.AppSettings;
-            typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(settings, false, null);
-            if (value == null)
-                settings.Remove(key);
-            else
-                settings[key] = value;
-        }
-
-        private static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         [Fact]
@@ -267,17 +158,15 @@ namespace AlneNex.SlimKeys.Tests
                 ListBox list = Find<ListBox>(editor, "searchEntryList");
                 ContextMenuStrip menu = list.ContextMenuStrip;
                 Func<string, ToolStripItem> item = name => menu.Items.Cast<ToolStripItem>().Single(i => i.Name == name);
-                Action<string> pick = title => WhenOpen(f => f is SlimSearchListForm, form =>
+                Func<string, Step> pick = title => When<SlimSearchListForm>(form =>
                 {
                     ListBox choices = Find<ListBox>(form, "searchEntryList");
                     choices.SelectedItem = choices.Items.Cast<SearchEntry>().First(e => e.Title == title);
                     Find<SlimKeysButton>(form, "okButton").PerformClick();
                 });
 
-                pick("&Yahoo");
-                Find<Button>(editor, "addEntryButton").PerformClick();
-                pick(Messages.CustomWebSearchLabel);
-                item("addNewMenuItem").PerformClick();
+                Run(() => Find<Button>(editor, "addEntryButton").PerformClick(), pick("&Yahoo"));
+                Run(() => item("addNewMenuItem").PerformClick(), pick(Messages.CustomWebSearchLabel));
                 Assert.Equal(14, list.Items.Count);
                 Assert.Equal("&Yahoo", ((SearchEntry)list.Items[12]).Title);
 
@@ -294,13 +183,12 @@ namespace AlneNex.SlimKeys.Tests
                 Find<TextBox>(editor, "prefixTextBox").Text = "m";
                 Find<CheckBox>(editor, "requireSpaceCheck").Checked = false;
 
-                Press(list, Keys.Alt | Keys.Up);
+                Key(list, Keys.Alt | Keys.Up);
                 item("moveUpMenuItem").PerformClick();
                 Find<Button>(editor, "moveUpButton").PerformClick();
                 item("moveDownMenuItem").PerformClick();
                 list.SelectedIndex = 13;
-                Answer(DialogResult.Yes);
-                Press(list, Keys.Delete);
+                Run(() => Key(list, Keys.Delete), Answer(DialogResult.Yes));
 
                 ((IWindowsFormsEditor)handler).ApplyPropertyEditor(editor);
             }
@@ -310,7 +198,7 @@ namespace AlneNex.SlimKeys.Tests
                 new object[] { mine.Title, mine.AcceptPrefix, mine.Prefix, mine.RequireSpaceAfterPrefix, mine.QueryPattern, mine.ReplaceSpaces, mine.ReplacingChar });
             Assert.Equal("&Start new process", handler.Searches[12].Title);
             Assert.Contains("&Mine", handler.MyProvider.SearchHistory.Keys);
-            Assert.Contains("<Title>&amp;Mine</Title>", VolumeTests.Save(handler.SaveConfiguration).OuterXml);
+            Assert.Contains("<Title>&amp;Mine</Title>", Save(handler.SaveConfiguration).OuterXml);
 
             editor = ((IWindowsFormsEditor)handler).GetPropertyEditor();
             Find<ListBox>(editor, "searchEntryList").Items.Clear();
@@ -338,13 +226,11 @@ namespace AlneNex.SlimKeys.Tests
                     {
                         LinkLabel link = Find<LinkLabel>(form, "updateOnlineLink");
                         SetAppSetting("slimSEARCH.PredefinedSearchesUrl", server.BaseAddress + "slimkeys/update/slimSEARCH.PredefinedSearches.xml");
-                        Answer(DialogResult.Yes);
-                        Call(link, typeof(LinkLabel), "OnLinkClicked", new LinkLabelLinkClickedEventArgs(link.Links[0]));
+                        Run(() => Call(link, "OnLinkClicked", new LinkLabelLinkClickedEventArgs(link.Links[0])), Answer(DialogResult.Yes));
                         count = Find<ListBox>(form, "searchEntryList").Items.Count;
 
                         SetAppSetting("slimSEARCH.PredefinedSearchesUrl", "http://127.0.0.1:" + FreePort() + "/none.xml");
-                        Answer(DialogResult.Yes);
-                        Call(link, typeof(LinkLabel), "OnLinkClicked", new LinkLabelLinkClickedEventArgs(link.Links[0]));
+                        Run(() => Call(link, "OnLinkClicked", new LinkLabelLinkClickedEventArgs(link.Links[0])), Answer(DialogResult.Yes));
                         form.Close();
                     };
                     form.ShowDialog(null, provider.SearchHistory.Values, true, true);
@@ -367,19 +253,17 @@ namespace AlneNex.SlimKeys.Tests
             SearchTestManager manager = new SearchTestManager();
             SlimSearchHotKeyHandlerProvider provider = NewProvider(manager);
             string title = null;
-            WhenOpen(f => f is HtmlForm, form =>
+            Run(() => Assert.True(provider.Setup(true)), When<HtmlForm>(form =>
             {
                 title = form.Text;
                 LinkLabel link = All(form).OfType<LinkLabel>().First(l => l.Links.Count > 0);
-                Call(link, typeof(LinkLabel), "OnLinkClicked", new LinkLabelLinkClickedEventArgs(link.Links[0]));
+                Call(link, "OnLinkClicked", new LinkLabelLinkClickedEventArgs(link.Links[0]));
                 form.Close();
-            });
-            Assert.True(provider.Setup(true));
+            }));
             Assert.Equal(Messages.HelpFirstTimeUseTitle, title);
             Assert.Equal(new[] { "Control+F8" }, manager.HotKeys);
 
-            WhenOpen(f => f is HtmlForm, form => { title = form.Text; form.Close(); });
-            Assert.True(((SlimSearchHotKeyHandler)provider.CreateInstance()).ShowHelp(""));
+            Run(() => Assert.True(((SlimSearchHotKeyHandler)provider.CreateInstance()).ShowHelp("")), When<HtmlForm>(form => { title = form.Text; form.Close(); }));
             Assert.Equal(Messages.HelpGettingStartedTitle, title);
         }
 
@@ -449,15 +333,15 @@ namespace AlneNex.SlimKeys.Tests
             handler.History.AddOrUpdate("q x");
 
             SlimSearchHotKeyHandler loaded = (SlimSearchHotKeyHandler)handler.MyProvider.CreateInstance();
-            Assert.True(loaded.LoadConfiguration(VolumeTests.Save(handler.SaveConfiguration)));
-            Func<SlimSearchHotKeyHandler, string> dump = h => VolumeTests.Save(h.SaveConfiguration).OuterXml;
+            Assert.True(loaded.LoadConfiguration(Save(handler.SaveConfiguration)));
+            Func<SlimSearchHotKeyHandler, string> dump = h => Save(h.SaveConfiguration).OuterXml;
             Assert.Equal(dump(handler), dump(loaded));
             Assert.Equal(new[] { typeof(WebQuerySearchEntry), typeof(WebAddressSearchEntry), typeof(StartProcessSearchEntry) }, loaded.Searches.Select(e => e.GetType()));
             Assert.Equal("Q, Addr, Run", loaded.Description.Substring(Messages.HandlerDescriptionBegin.Length));
 
             SlimSearchHotKeyHandlerProvider provider = handler.MyProvider;
             provider.SearchHistory.Add("Addr", address);
-            XmlNode saved = VolumeTests.Save(provider.SaveConfiguration);
+            XmlNode saved = Save(provider.SaveConfiguration);
             provider.SearchHistory.Remove("Addr");
             provider.LoadConfiguration(saved);
             Assert.Equal("@", provider.SearchHistory["Addr"].Prefix);
@@ -468,7 +352,7 @@ namespace AlneNex.SlimKeys.Tests
         {
             SlimSearchHotKeyHandler handler = NewHandler();
             handler.Searches.RemoveAt(0);
-            XmlNode saved = VolumeTests.Save(handler.SaveConfiguration);
+            XmlNode saved = Save(handler.SaveConfiguration);
 
             SlimSearchHotKeyHandlerProvider provider = NewProvider(new SearchTestManager(), false);
             SlimSearchHotKeyHandler early = (SlimSearchHotKeyHandler)provider.CreateInstance();

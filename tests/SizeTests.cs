@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -10,27 +9,13 @@ using AlneNex.SlimKeys.SlimSize;
 using AlneNex.Win32;
 using Xunit;
 using static AlneNex.SlimKeys.Tests.SizeTestManager;
+using static AlneNex.SlimKeys.Tests.Ui;
 
 namespace AlneNex.SlimKeys.Tests
 {
     /// <summary>A manager keeping the keys Setup adds, and X helpers for the window tests.</summary>
-    internal class SizeTestManager : TestManager
+    internal class SizeTestManager : BindingManager
     {
-        private class TestKey : HotKey
-        {
-            public Keys K, M;
-            public override Keys Key { get { return K; } }
-            public override Keys Modifiers { get { return M; } }
-            public override bool Active { get { return true; } }
-        }
-
-        public Dictionary<HotKeyHandler, HotKey> Bound = new Dictionary<HotKeyHandler, HotKey>();
-        public override HotKey CreateHotKey(Keys key, Keys modifiers) { return new TestKey { K = key, M = modifiers }; }
-        public override bool AddHotKey(HotKey hotKey, HotKeyHandler handler) { Bound[handler] = hotKey; return true; }
-        public override bool AddHotKey(HotKey hotKey, HotKeyHandler handler, bool silent) { return AddHotKey(hotKey, handler); }
-        public override void RemoveHotKey(HotKey hotKey, HotKeyHandler handler) { Bound.Remove(handler); }
-        public HotKeyHandler Handler(Keys key, Keys modifiers) { return Bound.Single(b => b.Value.Key == key && b.Value.Modifiers == modifiers).Key; }
-
         public static void Pump(int ms = 200)
         {
             for (int i = 0; i < ms / 20; i++, Thread.Sleep(20))
@@ -77,24 +62,6 @@ namespace AlneNex.SlimKeys.Tests
                 s_display = XOpenDisplay(IntPtr.Zero);
             XSetInputFocus(s_display, hWnd, 2, IntPtr.Zero);
             XSync(s_display, false);
-        }
-
-        public static XmlNode Save(Action<XmlWriter> save)
-        {
-            XmlDocument document = new XmlDocument();
-            using (XmlWriter writer = document.CreateNavigator().AppendChild())
-            {
-                writer.WriteStartElement("Handler");
-                save(writer);
-            }
-            return document.DocumentElement;
-        }
-
-        public static XmlNode Xml(string xml)
-        {
-            XmlDocument document = new XmlDocument();
-            document.LoadXml("<Handler>" + xml + "</Handler>");
-            return document.DocumentElement;
         }
     }
 
@@ -188,7 +155,7 @@ namespace AlneNex.SlimKeys.Tests
                 IntPtr focusedWnd = Hwnd(focused), namedWnd = Hwnd(named);
                 Focus(focusedWnd);
                 HotKeyHandler handler = m_provider.CreateInstance();
-                handler.LoadConfiguration(Xml("<WindowSelection>WindowByCaption</WindowSelection><WindowText>size-job3-named</WindowText><MoveWindow>true</MoveWindow><RelativePosition>TopLeft</RelativePosition>"));
+                handler.LoadConfiguration(Xml("<Handler><WindowSelection>WindowByCaption</WindowSelection><WindowText>size-job3-named</WindowText><MoveWindow>true</MoveWindow><RelativePosition>TopLeft</RelativePosition></Handler>"));
                 Assert.Equal("Window titled 'size-job3-named': Its position to... Top-Left", handler.Description);
                 Assert.Equal(focusedWnd, User32.GetForegroundWindow());
                 handler.OnHotKeyPressed(null, null);

@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using AlneNex.SlimKeys.SlimSmoke;
 using AlneNex.Win32;
 using Xunit;
 using static AlneNex.SlimKeys.Tests.SizeTestManager;
+using static AlneNex.SlimKeys.Tests.Ui;
 
 namespace AlneNex.SlimKeys.Tests
 {
@@ -39,7 +39,7 @@ namespace AlneNex.SlimKeys.Tests
 
         private Form Part(string field)
         {
-            return (Form)typeof(SlimSmokeProvider).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_provider);
+            return Field<Form>(m_provider, field);
         }
 
         private static Rectangle Below(IntPtr hWnd)
@@ -122,21 +122,14 @@ namespace AlneNex.SlimKeys.Tests
         public void HelpShowsGettingStartedAndFirstTimeUse()
         {
             List<string> pages = new List<string>();
-            using (Timer timer = new Timer { Interval = 100 })
+            Action<HtmlForm> close = form =>
             {
-                timer.Tick += delegate
-                {
-                    foreach (HtmlForm form in Application.OpenForms.OfType<HtmlForm>().ToList())
-                    {
-                        pages.Add(form.Text + ": " + string.Join(" ", form.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>()).Select(c => c.Text)));
-                        form.Close();
-                    }
-                };
-                timer.Start();
-                Assert.True(((IHelpProvider)m_provider.CreateInstance()).ShowHelp(null));
-                Assert.False(m_provider.ShowHelp("elsewhere"));
-                m_provider.Setup(true);
-            }
+                pages.Add(form.Text + ": " + string.Join(" ", form.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>()).Select(c => c.Text)));
+                form.Close();
+            };
+            Run(() => Assert.True(((IHelpProvider)m_provider.CreateInstance()).ShowHelp(null)), When(close));
+            Assert.False(m_provider.ShowHelp("elsewhere"));
+            Run(() => m_provider.Setup(true), When(close));
             Assert.Equal(2, pages.Count);
             Assert.StartsWith("Getting started: ", pages[0]);
             Assert.StartsWith("First time use: ", pages[1]);
@@ -207,10 +200,10 @@ namespace AlneNex.SlimKeys.Tests
             Assert.Equal(saved.OuterXml, Save(reloaded.SaveConfiguration).OuterXml);
 
             handler = (SlimSmokeHandler)loaded.CreateInstance();
-            handler.LoadConfiguration(Xml("<SmokeColor>Green</SmokeColor><Opacity>55</Opacity><UpdateInterval>300</UpdateInterval><ToggleCombinaisons>true</ToggleCombinaisons>"));
+            handler.LoadConfiguration(Xml("<Handler><SmokeColor>Green</SmokeColor><Opacity>55</Opacity><UpdateInterval>300</UpdateInterval><ToggleCombinaisons>true</ToggleCombinaisons></Handler>"));
             Assert.Equal(VisualStateAction.Enumerate, handler.Action);
             Assert.Equal("Green,55,300", loaded.SmokeColor.Name + "," + loaded.SmokeOpacity + "," + loaded.UpdateInterval);
-            handler.LoadConfiguration(Xml("<ToggleCombinaisons>true</ToggleCombinaisons><Action>0</Action>"));
+            handler.LoadConfiguration(Xml("<Handler><ToggleCombinaisons>true</ToggleCombinaisons><Action>0</Action></Handler>"));
             Assert.Equal(VisualStateAction.Set, handler.Action);
         }
     }

@@ -1,41 +1,21 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Windows.Forms;
 using System.Xml;
 using AlneNex.SlimKeys.SlimVolume;
 using Xunit;
+using static AlneNex.SlimKeys.Tests.Ui;
 
 namespace AlneNex.SlimKeys.Tests
 {
     public class VolumeTests : IDisposable
     {
-        internal class VolumeTestManager : TestManager
+        internal class VolumeTestManager : BindingManager
         {
-            public class TestKey : HotKey
-            {
-                private Keys m_key, m_modifiers;
-                public TestKey(Keys key, Keys modifiers) { m_key = key; m_modifiers = modifiers; }
-                public override Keys Key { get { return m_key; } }
-                public override Keys Modifiers { get { return m_modifiers; } }
-                public override bool Active { get { return true; } }
-            }
-
-            public Dictionary<HotKeyHandler, HotKey> Bound = new Dictionary<HotKeyHandler, HotKey>();
             public Keys EditedKey = Keys.F9;
-            public override HotKey CreateHotKey(Keys key, Keys modifiers) { return new TestKey(key, modifiers); }
-            public override bool AddHotKey(HotKey hotKey, HotKeyHandler handler) { Bound[handler] = hotKey; return true; }
-            public override bool AddHotKey(HotKey hotKey, HotKeyHandler handler, bool silent) { return AddHotKey(hotKey, handler); }
-            public override void RemoveHotKey(HotKey hotKey, HotKeyHandler handler) { Bound.Remove(handler); }
             public override bool EditHandler(ref Keys key, ref Keys modifiers, HotKeyHandler handler) { key = EditedKey; modifiers = Keys.Control; return true; }
-
-            public HotKeyHandler Handler(Keys key, Keys modifiers = Keys.None)
-            {
-                return Bound.Single(b => b.Value.Key == key && b.Value.Modifiers == modifiers).Key;
-            }
         }
 
         private readonly VolumeTestManager m_manager = new VolumeTestManager();
@@ -67,20 +47,6 @@ namespace AlneNex.SlimKeys.Tests
         private static void Press(HotKeyHandler handler)
         {
             handler.OnHotKeyPressed(null, null);
-        }
-
-        internal static XmlNode Save(Action<XmlWriter> save)
-        {
-            StringBuilder xml = new StringBuilder();
-            using (XmlWriter writer = XmlWriter.Create(xml))
-            {
-                writer.WriteStartElement("Node");
-                save(writer);
-                writer.WriteEndElement();
-            }
-            XmlDocument document = new XmlDocument();
-            document.LoadXml(xml.ToString());
-            return document.DocumentElement;
         }
 
         [Fact]
@@ -190,25 +156,16 @@ namespace AlneNex.SlimKeys.Tests
             VolumeHotKeyHandlerProvider provider = new VolumeHotKeyHandlerProvider(manager);
             provider.Initialize();
             string text = null;
-            Timer timer = new Timer { Interval = 100 };
-            timer.Tick += delegate
+            Run(() => Assert.True(provider.Setup(true)), When<HtmlForm>(form =>
             {
-                HtmlForm form = Application.OpenForms.OfType<HtmlForm>().FirstOrDefault(f => f.Visible);
-                if (form == null)
-                    return;
-                timer.Stop();
                 LinkLabel[] links = form.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>()).OfType<LinkLabel>().Where(l => l.Links.Count > 0).ToArray();
                 text = string.Join("|", links.Select(l => l.Text.Substring(l.Links[0].Start, l.Links[0].Length)));
-                MethodInfo click = typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance);
                 manager.EditedKey = Keys.F9;
-                click.Invoke(links[0], new object[] { new LinkLabelLinkClickedEventArgs(links[0].Links[0]) });
+                Call(links[0], "OnLinkClicked", new LinkLabelLinkClickedEventArgs(links[0].Links[0]));
                 manager.EditedKey = Keys.F11;
-                click.Invoke(links[3], new object[] { new LinkLabelLinkClickedEventArgs(links[3].Links[0]) });
+                Call(links[3], "OnLinkClicked", new LinkLabelLinkClickedEventArgs(links[3].Links[0]));
                 form.Close();
-            };
-            timer.Start();
-            Assert.True(provider.Setup(true));
-            timer.Dispose();
+            }));
             Assert.Equal("Volume up key|Volume down key|Volume mute key|Next output device key", text);
             Assert.Equal(VolumeHotKeyAction.RaiseVolume, ((VolumeHotKeyHandler)manager.Handler(Keys.F9, Keys.Control)).VolumeAction);
             Assert.Equal(VolumeHotKeyAction.ChangeDevice, ((VolumeHotKeyHandler)manager.Handler(Keys.F11, Keys.Control)).VolumeAction);

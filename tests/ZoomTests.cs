@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using AlneNex.SlimKeys.SlimZoom;
 using Xunit;
+using static AlneNex.SlimKeys.Tests.Ui;
 
 namespace AlneNex.SlimKeys.Tests
 {
@@ -31,21 +32,6 @@ namespace AlneNex.SlimKeys.Tests
         {
             m_handler.OnHotKeyPressed(null, null);
             return Application.OpenForms.OfType<SlimZoomWindow>().Single();
-        }
-
-        private static void Call(Control control, string method, EventArgs args)
-        {
-            control.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { args });
-        }
-
-        private static void Key(Control control, Keys key)
-        {
-            Call(control, "OnKeyDown", new KeyEventArgs(key));
-        }
-
-        private static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
         private static void Drag(Control window, Point from, Point to, Action<Control> pressed = null)
@@ -161,7 +147,7 @@ namespace AlneNex.SlimKeys.Tests
             Assert.Equal(SlimZoomHandler.TargetScreenAll, m_handler.TargetScreen);
 
             SlimZoomHandler loaded = new SlimZoomHandler(m_provider);
-            loaded.LoadConfiguration(VolumeTests.Save(m_handler.SaveConfiguration));
+            loaded.LoadConfiguration(Save(m_handler.SaveConfiguration));
             Assert.Equal(new object[] { 4, new Point(40, 50), new Size(300, 200), false, -1 },
                 new object[] { loaded.ZoomLevelIndex, loaded.LastLocation, loaded.LastSize, loaded.ShowInfo, loaded.TargetScreen });
 
@@ -173,22 +159,14 @@ namespace AlneNex.SlimKeys.Tests
         public void HelpPagesShowTheGettingStartedAndFirstUseBodies()
         {
             string shown = null;
-            Timer timer = new Timer { Interval = 100 };
-            timer.Tick += delegate
+            Action<HtmlForm> close = form =>
             {
-                HtmlForm form = Application.OpenForms.OfType<HtmlForm>().FirstOrDefault(f => f.Visible);
-                if (form != null)
-                {
-                    shown += form.Text + ":" + string.Join(" ", form.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>()).Select(c => c.Text)) + "|";
-                    form.Close();
-                }
+                shown += form.Text + ":" + string.Join(" ", form.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>()).Select(c => c.Text)) + "|";
+                form.Close();
             };
-            timer.Start();
-            Assert.True(m_handler.ShowHelp(null));
+            Run(() => Assert.True(m_handler.ShowHelp(null)), When(close));
             Assert.False(m_provider.ShowHelp("other"));
-            Assert.True(m_provider.Setup(true));
-            timer.Stop();
-            timer.Dispose();
+            Run(() => Assert.True(m_provider.Setup(true)), When(close));
             Assert.Matches("^Getting started:.*Win\\+A.*\\|First-time use:.*Win\\+A.*\\|$", shown);
         }
 
