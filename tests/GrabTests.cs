@@ -4,8 +4,10 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml;
 using AlneNex.SlimKeys.SlimGrab;
@@ -311,6 +313,26 @@ namespace AlneNex.SlimKeys.Tests
             Assert.Null(Post(handler, data, "wrong"));
             Assert.Equal(new[] { "The image could not be posted: TwitPic answered with error 1001: Invalid twitter username or password" }, Manager.Alerts);
             Assert.Equal(data, Post(handler, data, "secret"));
+        }
+
+        [Fact]
+        public void UploadSendsEveryPartAsFormData()
+        {
+            string address = "http://127.0.0.1:" + FreePort() + "/";
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add(address);
+            listener.Start();
+            System.Threading.Tasks.Task<string> body = System.Threading.Tasks.Task.Run(() =>
+            {
+                HttpListenerContext context = listener.GetContext();
+                string text = new StreamReader(context.Request.InputStream).ReadToEnd();
+                WebServices.Server.Reply(context, 200, "text/xml", "<rsp stat=\"ok\" />");
+                return text;
+            });
+            Post(NewHandler(), new byte[] { 1, 2 }, "secret", form => SetAppSetting("slimGRAB.TwitPicUploadUrl", address));
+            listener.Close();
+            Assert.Equal(new[] { "media", "username", "password" },
+                Regex.Matches(body.Result, "^Content-Disposition: form-data; name=\"(\\w+)\"", RegexOptions.Multiline).Cast<Match>().Select(m => m.Groups[1].Value));
         }
 
         [Fact]

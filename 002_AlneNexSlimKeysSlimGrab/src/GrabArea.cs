@@ -252,6 +252,7 @@ namespace AlneNex.SlimKeys.SlimGrab
 			{
 				// MemoryStream.ToArray still works after Close.
 				stream.Close();
+				selection.Dispose();
 			}
 
 			handler.UploadImageToTwitPic(stream.ToArray());
@@ -334,7 +335,10 @@ namespace AlneNex.SlimKeys.SlimGrab
 							break;
 					}
 
-					this.GetSelection(padding).Save(file, format);
+					using (Image selection = this.GetSelection(padding))
+					{
+						selection.Save(file, format);
+					}
 				}
 			}
 		}

@@ -163,7 +163,7 @@ namespace AlneNex.SlimKeys.SlimGrab
 					{
 						try
 						{
-							Image img = m_currentArea.GetSelection(((e.Modifiers & Keys.Alt) == Keys.Alt) ? 8 : 0);
+							using (Image img = m_currentArea.GetSelection(((e.Modifiers & Keys.Alt) == Keys.Alt) ? 8 : 0))
 							using (MemoryStream stm = new MemoryStream())
 							{
 								img.Save(stm, ImageFormat.Png);

@@ -235,7 +235,7 @@ namespace AlneNex.SlimKeys.SlimGrab
 
 			// Required: Media content.
 			sb.AppendLine(boundaryMessage);
-			sb.AppendLine(string.Format("Content-Disposition: file; name=\"media\"; filename=\"slimGRAB{0:yyMMddHHmmss}.png\"", DateTime.Now));
+			sb.AppendLine(string.Format("Content-Disposition: form-data; name=\"media\"; filename=\"slimGRAB{0:yyMMddHHmmss}.png\"", DateTime.Now));
 			sb.AppendLine("Content-Type: image/png");
 			sb.AppendLine();
 			sb.AppendLine(iso.GetString(imageData));

@@ -58,7 +58,7 @@ namespace WebServices
         }
 
         /// <summary>
-        /// Parts by their name; the client names the media part "file" rather than "form-data".
+        /// Parts by their name.
         /// </summary>
         private static Dictionary<string, string> ReadMultipart(HttpListenerRequest request)
         {
