@@ -22,6 +22,14 @@ namespace AlneNex.SlimKeys.Tests
         public override void SaveConfiguration(XmlWriter writer) { writer.WriteElementString("Name", Name); }
     }
 
+    internal class LaunchTestEditableItem : LaunchTestItem, IWindowsFormsEditor
+    {
+        public LaunchTestEditableItem(string name) : base(name) { }
+        public Control GetPropertyEditor() { return new Panel(); }
+        public void ApplyPropertyEditor(Control propertyEditor) { }
+        public void CancelPropertyEditor(Control propertyEditor) { }
+    }
+
     internal class LaunchTestSource : ILaunchableItemSource
     {
         public List<LaunchableItem> ItemList = new List<LaunchableItem>();
@@ -128,6 +136,10 @@ namespace AlneNex.SlimKeys.Tests
                 Assert.Equal(1, m_source.Pauses);
                 Find<TextBox>(form, "CommandTextBox").Text = "np";
                 Assert.Equal(new[] { "Notepad", "Internet Explorer" }, Listed(form));
+                Key(form, Keys.Control | Keys.PageDown);
+                Assert.Equal(1, Find<ListBox>(form, "MatchingItemListBox").SelectedIndex);
+                Key(form, Keys.Control | Keys.PageUp);
+                Assert.Equal(0, Find<ListBox>(form, "MatchingItemListBox").SelectedIndex);
                 Key(form, Keys.Enter);
             }));
             Assert.Equal(1, Item("Notepad").Launches);
@@ -195,6 +207,23 @@ namespace AlneNex.SlimKeys.Tests
                 host.Controls.Add(editor);
                 host.Show();
                 Assert.Equal(LaunchTestProvider.ProviderName, Find<Label>(editor, "ItemTypeLabel").Text);
+            }
+        }
+
+        [Fact]
+        public void SlimLaunchThisEditorChangedToItemWithoutEditorDropsTheOldEditor()
+        {
+            SlimLaunchThisHotKeyHandlerProvider thisProvider = SlimLaunchThisHotKeyHandlerProvider.Instance ?? new SlimLaunchThisHotKeyHandlerProvider(m_manager);
+            SlimLaunchThisHotKeyHandler handler = new SlimLaunchThisHotKeyHandler(thisProvider, new LaunchTestEditableItem("x"));
+            using (Form host = new Form())
+            {
+                Control editor = ((IWindowsFormsEditor)handler).GetPropertyEditor();
+                host.Controls.Add(editor);
+                host.Show();
+                Assert.False(Find<Label>(editor, "NoEditorLabel").Visible);
+                Run(() => Find<Button>(editor, "ChangeItemButton").PerformClick(), When<SelectProviderForm>(form => form.AcceptButton.PerformClick()));
+                Assert.True(Find<Label>(editor, "NoEditorLabel").Visible);
+                Assert.Empty(Find<Panel>(editor, "InnerEditorPanel").Controls.OfType<Panel>());
             }
         }
 

@@ -21,6 +21,7 @@ namespace AlneNex.SlimKeys.SlimLaunch
             ListViewItem.ListViewSubItem subItem = this.SubItems.Add(provider.Description);
             // The description column is drawn italic so it stands apart from the provider name in
             // the first column.
+            this.UseItemStyleForSubItems = false;
             subItem.Font = new System.Drawing.Font(this.Font, System.Drawing.FontStyle.Italic);
             // The image key is the provider name, so the list's image list must hold an image
             // stored under each provider's name.

@@ -185,11 +185,11 @@ namespace AlneNex.SlimKeys.SlimLaunch {
 						e.SuppressKeyPress = true;
 						LaunchableItem selected = MatchingItemListBox.SelectedItem as LaunchableItem;
 						if(selected != null) AddSlimLaunchThisHotKey(selected);
-					} else if(e.KeyCode == Keys.PageUp) {
+					} else if(e.KeyCode == Keys.PageDown) {
 						e.Handled = true;
 						e.SuppressKeyPress = true;
 						if(MatchingItemListBox.Items.Count > 0) MatchingItemListBox.SelectedIndex = MatchingItemListBox.Items.Count - 1;
-					} else if(e.KeyCode == Keys.PageDown) {
+					} else if(e.KeyCode == Keys.PageUp) {
 						e.Handled = true;
 						e.SuppressKeyPress = true;
 						if(MatchingItemListBox.Items.Count > 0) MatchingItemListBox.TopIndex = MatchingItemListBox.SelectedIndex = 0;

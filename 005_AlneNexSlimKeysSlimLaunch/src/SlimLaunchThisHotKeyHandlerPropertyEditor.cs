@@ -120,8 +120,7 @@ namespace AlneNex.SlimKeys.SlimLaunch
 							{
 								this.ItemTypeLabel.Text = m_item.ProviderName;
 								IWindowsFormsEditor editor = m_item as IWindowsFormsEditor;
-								if (editor != null)
-									ChangeItemPropertyEditor(editor.GetPropertyEditor());
+								ChangeItemPropertyEditor(editor != null ? editor.GetPropertyEditor() : null);
 							}
 						}
 					}
