@@ -225,6 +225,7 @@ namespace AlneNex.SlimKeys
 			{
 				DisposeResources();
 				DisposePaths();
+				m_captionFont.Dispose();
 				if (m_closeButtonImage != null)
 				{
 					m_closeButtonImage.Dispose();
@@ -300,7 +301,8 @@ namespace AlneNex.SlimKeys
 		private bool WmNcHitTest(ref Message m)
 		{
 			// Our area
-			Point ptScreen = new Point(m.LParam.ToInt32());
+			// The point is the low 32 bits: in a 64-bit process ToInt32 throws for a negative y.
+			Point ptScreen = new Point(unchecked((int)m.LParam.ToInt64()));
 			Point ptClient = this.PointToClient(ptScreen);
 
 			// The close button is tested first because it lies inside both the caption and the
@@ -899,11 +901,18 @@ namespace AlneNex.SlimKeys
 				{
 					// The 3-pixel border runs from half-transparent white at the top to
 					// half-transparent black at the bottom.
-					m_borderPen = new Pen(new LinearGradientBrush(ClientRectangle, Color.FromArgb(128, Color.White), Color.FromArgb(128, Color.Black), LinearGradientMode.Vertical), 3);
+					// The pen keeps its own copy of the brush.
+					using (Brush brush = new LinearGradientBrush(ClientRectangle, Color.FromArgb(128, Color.White), Color.FromArgb(128, Color.Black), LinearGradientMode.Vertical))
+					{
+						m_borderPen = new Pen(brush, 3);
+					}
 				}
 				if (m_inactiveBorderPen == null)
 				{
-					m_inactiveBorderPen = new Pen(new LinearGradientBrush(ClientRectangle, Color.FromArgb(48, Color.White), Color.FromArgb(48, Color.Black), LinearGradientMode.Vertical), 3);
+					using (Brush brush = new LinearGradientBrush(ClientRectangle, Color.FromArgb(48, Color.White), Color.FromArgb(48, Color.Black), LinearGradientMode.Vertical))
+					{
+						m_inactiveBorderPen = new Pen(brush, 3);
+					}
 				}
 			}
 
