@@ -89,6 +89,23 @@ namespace AlneNex.SlimKeys.Tests
         }
 
         [Fact]
+        public void DissolveDimsOtherWindowsEvenWithoutExtendedStylesAndRestoresThem()
+        {
+            using (Form active = Window("dissolve-active"))
+            using (Form other = Window("dissolve-other"))
+            {
+                IntPtr otherWnd = Hwnd(other);
+                User32.SetWindowLong(otherWnd, GWL.GWL_EXSTYLE, 0);
+                Focus(Hwnd(active));
+                Func<byte> alpha = delegate { byte a; LWA flags; User32.GetLayeredWindowAttributes_Alpha(otherWnd, IntPtr.Zero, out a, out flags); return a; };
+                m_provider.Dissolve = true;
+                Assert.Equal(128, alpha());
+                m_provider.Dissolve = false;
+                Assert.Equal(255, alpha());
+            }
+        }
+
+        [Fact]
         public void PropertiesChangeLiveCancelRestoresApplyKeeps()
         {
             SlimSmokeHandler handler = (SlimSmokeHandler)m_provider.CreateInstance();
@@ -183,6 +200,7 @@ namespace AlneNex.SlimKeys.Tests
             m_provider.SmokeOpacity = 40;
             m_provider.HighlightColor = Color.Navy;
             m_provider.HighlightInnerWidth = 2;
+            m_provider.HighlightOpacity = 40;
             m_provider.UpdateInterval = 1000;
             m_provider.ClearAllProcessWindows = true;
             m_provider.Highlight = true;
@@ -190,6 +208,7 @@ namespace AlneNex.SlimKeys.Tests
             SlimSmokeProvider loaded = NewProvider();
             Assert.True(loaded.LoadConfiguration(saved));
             Assert.Equal(saved.OuterXml, Save(loaded.SaveConfiguration).OuterXml);
+            Assert.Equal(0.4, Field<Form>(loaded, "m_highlightWindow").Opacity, 2);
 
             SlimSmokeHandler handler = (SlimSmokeHandler)loaded.CreateInstance();
             handler.Action = VisualStateAction.Unset;

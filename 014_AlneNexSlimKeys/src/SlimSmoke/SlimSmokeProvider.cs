@@ -56,9 +56,9 @@ namespace AlneNex.SlimKeys.SlimSmoke
 		public bool Blur { get { return m_blur; } set { if (value != m_blur) { m_blur = value; OnBlurChanged(); } } }
 		protected virtual void OnBlurChanged()
 		{
-			// Dissolve is left out here, so turning blur off can stop the timer while dissolve is
+			// Dissolve counts too, so turning blur off does not stop the timer while dissolve is
 			// still on.
-			m_timer.Enabled = Smoke || Blur || Highlight;
+			m_timer.Enabled = Smoke || Blur || Highlight || Dissolve;
 			UpdateActiveWindow(true);
 
 			if (m_blurWindow != null)
@@ -81,7 +81,7 @@ namespace AlneNex.SlimKeys.SlimSmoke
 		public bool Dissolve { get { return m_dissolve; } set { m_dissolve = value; OnDissolveChanged(); } }
 		protected virtual void OnDissolveChanged()
 		{
-			// The timer runs while any effect is on; only this handler counts Dissolve.
+			// The timer runs while any effect is on.
 			m_timer.Enabled = Smoke || Blur || Highlight || Dissolve;
 			UpdateActiveWindow(true);
 			// Turning dissolve off restores the alpha of every window it dimmed.
@@ -91,7 +91,8 @@ namespace AlneNex.SlimKeys.SlimSmoke
 		public bool Highlight { get { return m_highlight; } set { if (value != m_highlight) { m_highlight = value; OnHighlightChanged(); } } }
 		protected virtual void OnHighlightChanged()
 		{
-			m_timer.Enabled = Smoke || Blur || Highlight;
+			m_timer.Enabled = Smoke || Blur || Highlight || Dissolve;
+			m_highlightWindow.Opacity = (double)HighlightOpacity / 100d;
 			m_highlightWindow.UpdateWindow(Highlight, ActiveWindowRect, HighlightOuterWidth, HighlightInnerWidth);
 		}
 
@@ -110,7 +111,8 @@ namespace AlneNex.SlimKeys.SlimSmoke
 		public int HighlightOpacity { get { return m_highlightOpacity; } set { m_highlightOpacity = value; OnHighlightOpacityChanged(); } }
 		protected virtual void OnHighlightOpacityChanged()
 		{
-			// The highlight window's opacity is only pushed while the highlight is on.
+			// The highlight window's opacity is only pushed while the highlight is on; turning it
+			// on pushes it too.
 			if (Highlight)
 			{
 				m_highlightWindow.Opacity = (double)HighlightOpacity / 100d;
@@ -135,7 +137,7 @@ namespace AlneNex.SlimKeys.SlimSmoke
 		public bool Smoke { get { return m_smoke; } set { if (value != m_smoke) { m_smoke = value; OnSmokeChanged(); } } }
 		protected virtual void OnSmokeChanged()
 		{
-			m_timer.Enabled = Smoke || Blur || Highlight;
+			m_timer.Enabled = Smoke || Blur || Highlight || Dissolve;
 
 			if (Smoke)
 				m_smokeWindow.Show();
@@ -395,9 +397,13 @@ namespace AlneNex.SlimKeys.SlimSmoke
 							{
 								// apply the layer style to support transparency
 								exstyle |= (int)WS_EX.WS_EX_LAYERED;
-								// A zero result from SetWindowLong is taken as failure, and that
-								// window is skipped.
-								if (User32.SetWindowLong(hWnd, GWL.GWL_EXSTYLE, exstyle) == 0) { return 1; }
+								// A zero result from SetWindowLong is also the old style of a window
+								// without extended styles, so it is failure, and that window is
+								// skipped, only when the new style did not take.
+								if (User32.SetWindowLong(hWnd, GWL.GWL_EXSTYLE, exstyle) == 0 && User32.GetWindowLong(hWnd, GWL.GWL_EXSTYLE) != exstyle) { return 1; }
+								// A window layered just now has no attributes to read below until
+								// they are set: it is opaque.
+								User32.SetLayeredWindowAttributes(hWnd, 0, 0xFF, LWA.LWA_ALPHA);
 							}
 
 							LWA flags;
