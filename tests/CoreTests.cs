@@ -307,6 +307,18 @@ namespace CoreTestPlugIn {
         }
 
         [Fact]
+        public void ClickingABalloonRunsItsHandlerAndShowsTheNextAlert()
+        {
+            Start(Config(""));
+            int clicks = 0;
+            m_form.ShowAlert(new Alert("one", "first", ToolTipIcon.Info, delegate { clicks++; }));
+            m_form.ShowAlert(new Alert("two", "second", ToolTipIcon.Info));
+            Call(m_form, "TrayIcon_BalloonTipClicked", m_form, EventArgs.Empty);
+            Assert.Equal(1, clicks);
+            Assert.Empty(Field<Queue<Alert>>(m_form, "m_alerts"));
+        }
+
+        [Fact]
         public void ConfigRoundTripAndBackupRecovery()
         {
             Start(Config("<HotKey Key=\"F8\" Modifiers=\"Shift\"><Handler Provider=\"first\"><CustomDescription>eight</CustomDescription></Handler></HotKey>"));

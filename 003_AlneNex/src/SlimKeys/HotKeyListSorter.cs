@@ -20,7 +20,7 @@ namespace AlneNex.SlimKeys
             AssignedHotKeyListViewItem left = x as AssignedHotKeyListViewItem;
             if (left == null)
             {
-                return -1;
+                return (y is AssignedHotKeyListViewItem) ? -1 : 0;
             }
             AssignedHotKeyListViewItem right = y as AssignedHotKeyListViewItem;
             if (right == null)

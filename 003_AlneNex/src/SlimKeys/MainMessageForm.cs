@@ -292,8 +292,8 @@ namespace AlneNex.SlimKeys {
             if (string.IsNullOrEmpty(Program.ConfigFileName)) {
                 Program.ConfigFileName = OpenSlimKeysHotKeyHandlerProvider.UserConfigurationFile;
                 // If both files exist, OK keeps the user file and Cancel closes. If only the
-                // shared file exists, Yes moves it to the user file, No starts with no user file
-                // (the load below is skipped), and Cancel closes.
+                // shared file exists, Yes moves it to the user file (or, when the copy fails, loads
+                // it), No starts with no user file (the load below is skipped), and Cancel closes.
                 if (System.IO.File.Exists(OpenSlimKeysHotKeyHandlerProvider.CommonConfigurationFile)) {
                     if (System.IO.File.Exists(OpenSlimKeysHotKeyHandlerProvider.UserConfigurationFile)) {
                         if (MessageBox.Show(
@@ -329,6 +329,16 @@ namespace AlneNex.SlimKeys {
                             }
                             catch (Exception e) {
                                 System.Diagnostics.Trace.WriteLine("[EX] MainMessageForm.InitializeSlimKeys: " + e.Message);
+                                // A failed copy is shown, and the hot keys are loaded from the shared
+                                // file; the next save writes them to the user file.
+                                if (!System.IO.File.Exists(OpenSlimKeysHotKeyHandlerProvider.UserConfigurationFile)) {
+                                    MessageBox.Show(
+                                        string.Format("The shared configuration {0} could not be copied to {1}:\n{2}",
+                                            OpenSlimKeysHotKeyHandlerProvider.CommonConfigurationFile,
+                                            OpenSlimKeysHotKeyHandlerProvider.UserConfigurationFile, e.Message),
+                                        Messages.NoUserConfigTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                                    this.m_manager.LoadConfiguration(OpenSlimKeysHotKeyHandlerProvider.CommonConfigurationFile);
+                                }
                             }
                         }
                     }
@@ -396,9 +406,9 @@ namespace AlneNex.SlimKeys {
         }
 
         /// <summary>
-        /// Only one balloon is shown at a time. forceNext lets the closed handler advance while the
-        /// flag is still set. An empty queue clears the flag and the handler, so a later click
-        /// calls nothing stale.
+        /// Only one balloon is shown at a time. forceNext lets the closed and clicked handlers
+        /// advance while the flag is still set. An empty queue clears the flag and the handler, so a
+        /// later click calls nothing stale.
         /// </summary>
         private void DisplayNextAlert(bool forceNext) {
             if (m_alerts.Count == 0) {
@@ -487,6 +497,8 @@ namespace AlneNex.SlimKeys {
                 // The handler receives the manager as sender, not the tray icon.
                 m_activeClickHandler(this.m_manager, e);
             }
+            // A click closes the balloon without raising BalloonTipClosed.
+            DisplayNextAlert(true);
         }
     }
 }

@@ -410,6 +410,11 @@ namespace AlneNex.SlimKeys
 		{
 			try
 			{
+				if (disposing)
+				{
+					// Removes the trace listener from Trace.Listeners and disposes it.
+					Tracing = false;
+				}
 			}
 			finally
 			{

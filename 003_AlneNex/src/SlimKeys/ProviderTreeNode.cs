@@ -175,6 +175,8 @@ namespace AlneNex.SlimKeys
                     if (image != null)
                     {
                         graphics.DrawImageUnscaled(image, imageRect);
+                        // The image list hands out a new copy on every read.
+                        image.Dispose();
                     }
 
                     //

@@ -21,8 +21,9 @@ namespace AlneNex.SlimKeys.Tracing
 		public SlimKeysTraceListener() : base()
 		{
 			m_dataStream = new MemoryStream();
-			// Stream and decoder both use UTF-16, so ReadContent round-trips the written text.
-			m_writer = new StreamWriter(m_dataStream, Encoding.Unicode);
+			// Stream and decoder both use UTF-16, and no byte order mark is written, so ReadContent
+			// round-trips the written text.
+			m_writer = new StreamWriter(m_dataStream, new UnicodeEncoding(false, false));
 		}
 		
 		public string ReadContent()
@@ -80,12 +81,15 @@ namespace AlneNex.SlimKeys.Tracing
 		{
 			if (disposing)
 			{
-				if (m_writer != null)
+				lock (m_lock)
 				{
-					// Closing the writer also closes the memory stream.
-					m_writer.Close();
-					m_writer = null;
-					m_dataStream = null;
+					if (m_writer != null)
+					{
+						// Closing the writer also closes the memory stream.
+						m_writer.Close();
+						m_writer = null;
+						m_dataStream = null;
+					}
 				}
 			}
 			
