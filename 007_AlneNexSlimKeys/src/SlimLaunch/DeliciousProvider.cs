@@ -252,6 +252,8 @@ namespace AlneNex.SlimKeys.SlimLaunch
 					else
 						handler.Dispose();
 				}
+				else
+					((IDisposable)source).Dispose();
 			}
 			catch (Exception except)
 			{

@@ -116,10 +116,13 @@ namespace AlneNex.SlimKeys.SlimLaunch
 		/// </summary>
 		public void Dispose()
 		{
-			if (!this.m_disposed)
+			lock (this.m_lock)
 			{
-				this.m_completedEvent.Close();
-				this.m_disposed = true;
+				if (!this.m_disposed)
+				{
+					this.m_completedEvent.Close();
+					this.m_disposed = true;
+				}
 			}
 		}
 
