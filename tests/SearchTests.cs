@@ -341,10 +341,16 @@ namespace AlneNex.SlimKeys.Tests
 
             SlimSearchHotKeyHandlerProvider provider = handler.MyProvider;
             provider.SearchHistory.Add("Addr", address);
+            provider.SearchHistory["&Google"] = new WebQuerySearchEntry("&Google", "http://google.example/{keywords}", true, "g", true);
             XmlNode saved = Save(provider.SaveConfiguration);
             provider.SearchHistory.Remove("Addr");
             provider.LoadConfiguration(saved);
             Assert.Equal("@", provider.SearchHistory["Addr"].Prefix);
+
+            //  On the next start the defaults are in place before the saved searches load: a changed default stays.
+            provider = NewProvider(new SearchTestManager());
+            provider.LoadConfiguration(saved);
+            Assert.Equal("http://google.example/{keywords}", ((WebQuerySearchEntry)provider.SearchHistory["&Google"]).QueryPattern);
         }
 
         [Fact]

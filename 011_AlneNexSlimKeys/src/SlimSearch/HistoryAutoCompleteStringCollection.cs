@@ -191,12 +191,14 @@ namespace AlneNex.SlimKeys.SlimSearch
 
                     case CollectionChangeAction.Refresh:
                         // Refreshes are raised by the base class when the collection
-                        // is cleared.  Thus, clear if the count is zero.
-                        Trace.Assert(Count == 0, "Clear should be the only possible refresh trigger.");
-                        // If the assertion fails in a release build, the dictionary is left alone
-                        // rather than cleared while items remain.
+                        // is cleared.  Thus, clear if the count is zero.  AddRange raises one
+                        // too while items remain: the added items get the current date.
                         if (Count == 0)
                             m_dates.Clear();
+                        else
+                            foreach (string item in this)
+                                if (!m_dates.ContainsKey(item))
+                                    m_dates.Add(item, DateTime.Now);
                         break;
                 }
             }

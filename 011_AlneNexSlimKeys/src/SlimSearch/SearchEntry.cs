@@ -95,7 +95,7 @@ namespace AlneNex.SlimKeys.SlimSearch
 			if(keywords == null) throw new ArgumentNullException("keywords");
 			// Keywords are encoded before the loop so each placeholder gets the same encoded text,
 			// e.g. "a b" becomes "a%20b".
-			keywords = HttpUtility.UrlPathEncode(keywords);
+			keywords = Uri.EscapeDataString(keywords);
 
 			StringBuilder builder = new StringBuilder();
 			int start = 0;

@@ -23,8 +23,8 @@ namespace AlneNex.SlimKeys.SlimSearch
 		private HotKey m_defaultHotKey;
 		/// <summary>
 		/// Keyed by title, ignoring case, so "&amp;Google" and "&amp;GOOGLE" are the same entry.
-		/// Both loading and re-adding defaults skip titles already present, so the first entry with
-		/// a given title wins.
+		/// Re-adding defaults skips titles already present, while loading replaces them, so a saved
+		/// entry wins over the default of the same title.
 		/// </summary>
 		private Dictionary<string, SearchEntry> m_searchHistory = new Dictionary<string, SearchEntry>(
 				StringComparer.InvariantCultureIgnoreCase
@@ -296,9 +296,8 @@ namespace AlneNex.SlimKeys.SlimSearch
 				if ((entry == null) || !entry.LoadConfiguration(searchEntryNode))
 					continue;	//  Could not create such a search entry, or could not load its configuration
 
-				//  If it is a valid entry, add it to our history
-				if (!this.m_searchHistory.ContainsKey(entry.Title))
-					this.m_searchHistory.Add(entry.Title, entry);
+				//  If it is a valid entry, add it to our history, in place of a default of the same title
+				this.m_searchHistory[entry.Title] = entry;
 			}
 			// Returns true even when every entry was skipped. Entries that cannot be created or
 			// configured are dropped one by one.

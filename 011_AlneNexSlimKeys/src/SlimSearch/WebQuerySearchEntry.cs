@@ -239,6 +239,8 @@ namespace AlneNex.SlimKeys.SlimSearch
 					catch{}
 				}
 			}
+			else
+				return false;
 			return true;
 		}
 
