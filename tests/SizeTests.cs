@@ -97,6 +97,12 @@ namespace AlneNex.SlimKeys.Tests
         }
 
         [Fact]
+        public void SetupWithoutHelpReportsSuccess()
+        {
+            Assert.True(new SlimSizeHotKeyHandlerProvider(new SizeTestManager()).Setup(false));
+        }
+
+        [Fact]
         public void KeysPutTheWindowInHalvesQuartersFullAndGrowItAroundItsCentre()
         {
             using (Form form = Window("size-job1"))
@@ -194,6 +200,28 @@ namespace AlneNex.SlimKeys.Tests
                 Assert.Equal(apply ? ContentAlignment.TopRight : ContentAlignment.MiddleLeft, handler.RelativePosition);
             }
             Assert.Empty(Application.OpenForms.OfType<CueForm>());
+        }
+
+        [Fact]
+        public void EditorWithoutAHandlerLoadsItsDefaultsAndPreviews()
+        {
+            SlimSizeHotKeyHandler handler = new SlimSizeHotKeyHandler(m_provider);
+            int cues = 0;
+            using (Form dialog = new Form { StartPosition = FormStartPosition.Manual, Bounds = Start })
+            using (SlimSizeHotKeyHandlerPropertyEditor editor = new SlimSizeHotKeyHandlerPropertyEditor())
+            {
+                dialog.Controls.Add(editor);
+                dialog.Shown += delegate
+                {
+                    cues = Application.OpenForms.OfType<CueForm>().Count();
+                    dialog.Close();
+                };
+                dialog.ShowDialog();
+                editor.ApplyChanges(handler);
+            }
+            Assert.Equal(1, cues);
+            Assert.Equal(ContentAlignment.MiddleCenter, handler.RelativePosition);
+            Assert.Equal(ChangeMode.Increment, handler.WidthMode);
         }
 
         private static SlimSizeHotKeyHandler Sized(Units units, ChangeMode mode, int width, int height)

@@ -114,6 +114,10 @@ namespace AlneNex.SlimKeys.SlimSize
                 new ComboBoxItem<WindowOrder>(Messages.ReorderAlwaysOnTop, WindowOrder.AlwaysOnTop),
                 new ComboBoxItem<WindowOrder>(Messages.ReorderNotAlwaysOnTop, WindowOrder.NotAlwaysOnTop),
             };
+
+            // The preview needs its own handler even when no handler is edited; GetDestination
+            // reads only its properties, so it needs no provider.
+            m_cueHandler = new SlimSizeHotKeyHandler(null);
         }
 
         public SlimSizeHotKeyHandlerPropertyEditor(SlimSizeHotKeyHandler handler)

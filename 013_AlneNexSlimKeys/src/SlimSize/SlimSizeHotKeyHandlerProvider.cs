@@ -223,9 +223,8 @@ namespace AlneNex.SlimKeys.SlimSize
 
             if (showHelp)
                 this.ShowGettingStarted();
-			// Setup returns showHelp, so it reports false whenever no help was requested, even
-			// though every default shortcut above was still added.
-			return showHelp;
+			// Setup is never cancelled: the default shortcuts are added whether or not help is shown.
+			return true;
 		}
 
         /// <summary>
