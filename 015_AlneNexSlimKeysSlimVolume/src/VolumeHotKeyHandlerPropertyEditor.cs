@@ -53,7 +53,8 @@ namespace AlneNex.SlimKeys.SlimVolume
             {
                 // Setting Checked here raises CheckedChanged, and AnyVolumeAction_CheckedChanged
                 // enables or disables the percentage box to match. The designer pre-checks
-                // VolumeUpRadio, and checking another radio in ActionGroup clears it.
+                // VolumeUpRadio with the box disabled, and checking another radio in ActionGroup
+                // clears it.
                 case VolumeHotKeyAction.LowerVolume:
                     this.VolumeDownRadio.Checked = true;
                     break;
@@ -360,6 +361,7 @@ namespace AlneNex.SlimKeys.SlimVolume
             // valueNumericUpDown
             // 
             resources.ApplyResources(this.valueNumericUpDown, "valueNumericUpDown");
+            this.valueNumericUpDown.Enabled = false;
             this.valueNumericUpDown.Name = "valueNumericUpDown";
             // 
             // percentLabel

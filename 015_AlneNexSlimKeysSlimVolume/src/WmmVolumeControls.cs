@@ -174,7 +174,12 @@ namespace AlneNex.SlimKeys.SlimVolume
 						mixerLineControls.cControls = 1;
 						mixerLineControls.cbmxctrl = (uint)Marshal.SizeOf(typeof(WinMM.MIXERCONTROL));
 						mixerLineControls.pamxctrl = Marshal.AllocHGlobal((int)mixerLineControls.cbmxctrl);
-						result = WinMM.mixerGetLineControls(m_mixerHandle, ref mixerLineControls, WinMM.MIXER_GETLINECONTROLSF_ONEBYTYPE);
+						// A failed volume lookup is kept in result, so the mute lookup runs only after
+						// a successful one.
+						if (result == WinMM.MMSYSERR_NOERROR)
+						{
+							result = WinMM.mixerGetLineControls(m_mixerHandle, ref mixerLineControls, WinMM.MIXER_GETLINECONTROLSF_ONEBYTYPE);
+						}
 
 						if (result == WinMM.MMSYSERR_NOERROR)
 						{
@@ -191,11 +196,14 @@ namespace AlneNex.SlimKeys.SlimVolume
 					}
 				}
 
-				// result holds the status of the last step reached. On any failure the handle is
-				// closed and cleared so a later Initialize can retry, and the caller gets an
-				// exception.
+				// result holds the status of the first step that failed. On any failure the volume
+				// details buffer is freed and the handle is closed and cleared so a later Initialize
+				// can retry, and the caller gets an exception.
 				if (result != WinMM.MMSYSERR_NOERROR)
 				{
+					Marshal.FreeHGlobal(m_volumeDetails.paDetails);
+					m_volumeDetails.paDetails = IntPtr.Zero;
+
 					if (m_mixerHandle != IntPtr.Zero)
 					{
 						WinMM.mixerClose(m_mixerHandle);
