@@ -175,11 +175,57 @@ namespace AlneNex.SlimKeys.Tests
         }
 
         [Fact]
+        public void StoresEditorRenamedCategoryTakesNewEntriesShadesCategoriesAndReadOnlyEditorRenamesNothing()
+        {
+            PasswordStore store = NewStore();
+            string[] shown = null;
+            foreach (bool readOnly in new[] { true, false })
+            {
+                if (readOnly)
+                    m_provider.BeginStoreChanges();
+                Run(() => m_provider.CreateInstance().OnHotKeyPressed(null, null), When<EditPasswordStoresForm>(form =>
+                {
+                    TreeView tree = Find<TreeView>(form, "PasswordsTreeView");
+                    Assert.Equal(ControlPaint.Light(m_manager.ControlForeColor), Node(tree, "Web").ForeColor);
+                    tree.SelectedNode = Node(tree, "Web");
+                    tree.SelectedNode.BeginEdit();
+                    All(tree).OfType<TextBox>().Single().Text = "Post";
+                    tree.SelectedNode.EndEdit(false);
+                    if (!readOnly)
+                        Run(() => Click(form, "AddPasswordButton"), When<EditPasswordForm>(edit =>
+                        {
+                            Find<TextBox>(edit, "TitleTextBox").Text = "Shop";
+                            edit.AcceptButton.PerformClick();
+                        }));
+                    shown = tree.Nodes.Cast<TreeNode>().Select(n => n.Text + " " + n.Nodes.Count).ToArray();
+                    Click(form, readOnly ? "cancelButton" : "okButton");
+                }));
+                Assert.Equal(new[] { "Money 1", readOnly ? "Web 1" : "Post 2" }, shown);
+                if (readOnly)
+                {
+                    Assert.Equal("Web : Mail", store.Passwords[0].Name);
+                    m_provider.CancelStoreChanges();
+                }
+            }
+            Restart();
+            Assert.Equal(new[] { "Post : Mail", "Money : Bank", "Post : Shop" }, Unlock(m_provider.Stores["Work"], "main"));
+        }
+
+        [Fact]
         public void StoresEditorGeneratesPasswordsSetsNamingPatternChangesMainPasswordAndAddsAndDeletesStores()
         {
             PasswordStore store = NewStore();
             Run(() => m_provider.CreateInstance().OnHotKeyPressed(null, null), When<EditPasswordStoresForm>(form =>
             {
+                // First, so that a failure here closes the editor without asking to discard changes.
+                Run(() => Click(form, "changeMainPasswordButton"), When<ChangeMainPasswordForm>(change =>
+                {
+                    Find<TextBox>(change, "mainPasswordTextBox").Text = "new";
+                    Find<TextBox>(change, "mainPasswordAgainTextBox").Text = "new";
+                    Find<TextBox>(change, "currentPasswordTextBox").Text = "main";
+                    Assert.True(Find<Button>(change, "okButton").Enabled);
+                    change.AcceptButton.PerformClick();
+                }), Answer(DialogResult.OK));
                 Run(() => Click(form, "passwordGenerationButton"), When<PasswordGenerationForm>(generation =>
                 {
                     Find<NumericUpDown>(generation, "ComplexLengthUpDown").Value = 20;
@@ -199,13 +245,6 @@ namespace AlneNex.SlimKeys.Tests
                     Find<ComboBox>(naming, "PatternCombo").Text = "<title> (<username>)";
                     naming.AcceptButton.PerformClick();
                 }));
-                Run(() => Click(form, "changeMainPasswordButton"), When<ChangeMainPasswordForm>(change =>
-                {
-                    Find<TextBox>(change, "currentPasswordTextBox").Text = "main";
-                    Find<TextBox>(change, "mainPasswordTextBox").Text = "new";
-                    Find<TextBox>(change, "mainPasswordAgainTextBox").Text = "new";
-                    change.AcceptButton.PerformClick();
-                }), Answer(DialogResult.OK));
                 Run(() => Click(form, "AddStoreButton"), When<AddStoreForm>(add => FillAddStoreForm(add, "Home", "home.skps")));
                 Assert.Equal(new[] { "Work", "Home" }, m_provider.Stores.Keys);
                 Run(() => Click(form, "DeleteStoreButton"), Answer(DialogResult.Yes));

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 namespace AlneNex.SlimKeys.SlimLaunch
 {
     /// <summary>
-    /// Tree node for a category name, with its text colour shifted away from the background so
+    /// Tree node for a category name, with its text colour shifted toward the background so
     /// category rows stand out from item rows.
     /// </summary>
     internal class CategoryTreeNode : TreeNode
@@ -18,17 +18,18 @@ namespace AlneNex.SlimKeys.SlimLaunch
 
             Text = category;
 
-            // Compares against the node's own colours at construction, so a later change of the
-            // tree's colours does not re-shade it.
-            if (ForeColor.GetBrightness() < BackColor.GetBrightness())
+            // Compares the manager's control colours, which the tree is given, at construction,
+            // so a later change of the tree's colours does not re-shade it.
+            HotKeyManager manager = SlimLaunchPasswordsProvider.GlobalInstance.Manager;
+            if (manager.ControlForeColor.GetBrightness() < manager.ControlBackColor.GetBrightness())
             {
-                // It must be a dark background
-                ForeColor = ControlPaint.Light (ForeColor);
+                // It must be a light background
+                ForeColor = ControlPaint.Light (manager.ControlForeColor);
             }
             else
             {
-                // It must be a light background
-                ForeColor = ControlPaint.Dark (ForeColor);
+                // It must be a dark background
+                ForeColor = ControlPaint.Dark (manager.ControlForeColor);
             }
         }
     }

@@ -128,6 +128,7 @@ namespace AlneNex.SlimKeys.SlimLaunch
         	// 
         	resources.ApplyResources(this.currentPasswordTextBox, "currentPasswordTextBox");
         	this.currentPasswordTextBox.Name = "currentPasswordTextBox";
+        	this.currentPasswordTextBox.TextChanged += new System.EventHandler(this.currentPasswordTextBox_TextChanged);
         	// 
         	// label4
         	// 
@@ -210,6 +211,11 @@ namespace AlneNex.SlimKeys.SlimLaunch
 				}
 			}
 			return false;
+		}
+
+		private void currentPasswordTextBox_TextChanged(object sender, EventArgs e)
+		{
+			UpdateState();
 		}
 
 		private void mainPasswordTextBox_TextChanged(object sender, EventArgs e)

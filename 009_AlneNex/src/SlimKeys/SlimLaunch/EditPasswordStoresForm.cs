@@ -144,13 +144,13 @@ namespace AlneNex.SlimKeys.SlimLaunch
                 Size size = Size;
                 // Grows the form by however much the editor exceeds the panel's inner area, and
                 // never shrinks it. For example, an editor 500 wide with a panel 400 wide and 20
-                // of padding adds 80 to the width.
-                int std = editor.Width - HostPanel.Width - HostPanel.Padding.Size.Width;
+                // of padding adds 120 to the width.
+                int std = editor.Width - HostPanel.Width + HostPanel.Padding.Size.Width;
                 if (std > 0)
                 {
                     size.Width += std;
                 }
-                std = editor.Height - HostPanel.Height - HostPanel.Padding.Size.Height;
+                std = editor.Height - HostPanel.Height + HostPanel.Padding.Size.Height;
                 if (std > 0)
                 {
                     size.Height += std;

@@ -145,6 +145,7 @@ namespace AlneNex.SlimKeys.SlimLaunch
                     throw new ArgumentNullException("Email");
                 }
                 m_email = value;
+                UpdateDates();
             }
         }
 

@@ -631,9 +631,9 @@ namespace AlneNex.SlimKeys.SlimLaunch
 
 		private void PasswordsTreeView_AfterLabelEdit(object sender, NodeLabelEditEventArgs e)
 		{
-			// An empty or null label cancels the edit. Renaming a category rewrites Category on
-			// every item beneath it.
-			if (!string.IsNullOrEmpty(e.Label))
+			// An empty or null label, or any label in a read-only editor, cancels the edit.
+			// Renaming a category rewrites Category on every item beneath it.
+			if (!m_readOnly && !string.IsNullOrEmpty(e.Label))
 			{
 				CategoryTreeNode categoryNode = e.Node as CategoryTreeNode;
 				if (categoryNode == null)
@@ -652,6 +652,9 @@ namespace AlneNex.SlimKeys.SlimLaunch
 						itemNode.Item.Category = e.Label;
 						UpdateName(itemNode.Item);
 					}
+					// The lookup follows the new name, so AddItem and the deletes find this node.
+					m_categoryNodes.Remove(categoryNode.Text);
+					m_categoryNodes[e.Label] = categoryNode;
 				}
 			}
 			else
@@ -715,7 +718,14 @@ namespace AlneNex.SlimKeys.SlimLaunch
 					// clones the item into the current store under the target category.
 					if (e.Effect == DragDropEffects.Move)
 					{
+						// As in EditPassword, a category node left empty is dropped.
+						CategoryTreeNode oldCategoryNode = node.Parent as CategoryTreeNode;
 						node.Remove();
+						if ((oldCategoryNode != null) && (oldCategoryNode.Nodes.Count == 0))
+						{
+							m_categoryNodes.Remove(oldCategoryNode.Text);
+							oldCategoryNode.Remove();
+						}
 						node.Item.Category = destCategoryNode.Text;
 						UpdateName(node.Item);
 						this.AddItem(node.Item, true);
