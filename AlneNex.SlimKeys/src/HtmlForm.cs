@@ -121,8 +121,7 @@ namespace AlneNex.SlimKeys
                         }
                         else if (closing && href != null)
                         {
-                            LinkLabel.Link link = new LinkLabel.Link(linkStart, text.Length - linkStart, href);
-                            links.Add(link);
+                            links.Add(new LinkLabel.Link(linkStart, text.Length - linkStart, href));
                             href = null;
                         }
                         break;
