@@ -1113,8 +1113,7 @@ namespace AlneNex.SlimKeys.SlimZoom
 						// The cast accepts any integer. The LastWindowState setter then throws for
 						// values outside FormWindowState, and the catch below keeps the previous
 						// state.
-						FormWindowState lastWindowState = (FormWindowState)XmlConvert.ToInt32(node.InnerText);
-						this.LastWindowState = lastWindowState;
+						this.LastWindowState = (FormWindowState)XmlConvert.ToInt32(node.InnerText);
 					}
 					catch
 					{
