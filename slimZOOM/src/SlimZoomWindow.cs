@@ -121,8 +121,7 @@ namespace AlneNex.SlimKeys.SlimZoom {
         }
 
         void DrawGrid(Graphics graphics) {
-            GridMode mode = m_handler.GridMode;
-            if (mode != GridMode.Grid)
+            if (m_handler.GridMode != GridMode.Grid)
                 return;
 
             // Below zoom 4 the cells are too small for a grid to help.
@@ -843,9 +842,8 @@ namespace AlneNex.SlimKeys.SlimZoom {
             if (m_handler == null) {
                 return Point.Empty;
             }
-            Point origin = m_handler.Origin;
             return new Point(
-                origin.X + (int)(client.X / m_handler.ZoomLevel),
+                m_handler.Origin.X + (int)(client.X / m_handler.ZoomLevel),
                 m_handler.Origin.Y + (int)(client.Y / m_handler.ZoomLevel)
                 );
         }
@@ -860,8 +858,7 @@ namespace AlneNex.SlimKeys.SlimZoom {
                     // view origin. For example, with ImageBounds at (-1920,0), the cursor at
                     // (100,50) gives (2020,50).
                     Point position = Cursor.Position;
-                    Rectangle bounds = m_handler.ImageBounds;
-                    position.Offset(-bounds.Left, -m_handler.ImageBounds.Top);
+                    position.Offset(-m_handler.ImageBounds.Left, -m_handler.ImageBounds.Top);
                     m_handler.Origin = position;
                 }
             }
