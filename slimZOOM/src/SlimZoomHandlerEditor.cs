@@ -47,7 +47,7 @@ namespace AlneNex.SlimKeys.SlimZoom
             this.fullScreenCheckBox.Checked = handler.TargetScreen != UInt16.MaxValue;
             // The value 65535 also lands on index 0, so the list has a selection if the box is
             // checked later.
-            if (handler.TargetScreen == -1)
+            if (handler.TargetScreen == SlimZoomHandler.TargetScreenAll)
             {
                 this.targetScreenComboBox.SelectedIndex = this.targetScreenComboBox.Items.Count - 1;
             }
@@ -94,7 +94,7 @@ namespace AlneNex.SlimKeys.SlimZoom
                     }
                     else
                     {
-                        return -1;
+                        return SlimZoomHandler.TargetScreenAll;
                     }
                 }
                 else

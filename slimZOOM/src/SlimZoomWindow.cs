@@ -10,8 +10,8 @@ namespace AlneNex.SlimKeys.SlimZoom {
     class SlimZoomWindow : Form {
 
         #region members
-        const int Explicit = 0xFFFF;                // Target screen value for an explicit window.
-        const int FullScreen = -1;                  // Target screen value for all screens.
+        const int Explicit = SlimZoomHandler.TargetScreenNone;  // Target screen value for an explicit window.
+        const int FullScreen = SlimZoomHandler.TargetScreenAll; // Target screen value for all screens.
 
         SlimZoomHandler m_handler;                  // The zoom handler.
 
