@@ -685,7 +685,7 @@ namespace AlneNex.SlimKeys.SlimZoom {
                         FormBorderStyle = FormBorderStyle.Sizable;
                         // A saved X of 0xFFFF skips this, so the window keeps its current
                         // location.
-                        if (handler.LastLocation.X != unchecked((int)0xFFFF)) {
+                        if (handler.LastLocation.X != UInt16.MaxValue) {
                             Location = handler.LastLocation;
                         }
                         if (!handler.LastSize.IsEmpty) {
