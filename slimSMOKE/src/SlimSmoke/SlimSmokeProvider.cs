@@ -271,8 +271,7 @@ namespace AlneNex.SlimKeys.SlimSmoke
 						RECT window;
 						User32.GetWindowRect(_activeWindow, out window);
 
-						Rectangle w = Rectangle.FromLTRB(window.left, window.top, window.right, window.bottom);
-						ActiveWindowRect = w;
+						ActiveWindowRect = Rectangle.FromLTRB(window.left, window.top, window.right, window.bottom);
 					}
 
 					if (ClearAllProcessWindows)
