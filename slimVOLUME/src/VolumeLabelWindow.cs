@@ -47,7 +47,7 @@ namespace AlneNex.SlimKeys.SlimVolume
         {
             // Extended style flags for the overlay window; the class text describes it as
             // click-through and borderless.
-            cp.ExStyle = 134217736;
+            cp.ExStyle = (int)(WindowExtendedStyles.WS_EX_NOACTIVATE | WindowExtendedStyles.WS_EX_TOPMOST);
             cp.Parent = IntPtr.Zero;
             cp.Style = unchecked((int)0x86000000);
             cp.Height = Height;

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using AlneNex.Win32;
 
 namespace AlneNex.SlimKeys.SlimVolume
 {
@@ -144,7 +145,7 @@ namespace AlneNex.SlimKeys.SlimVolume
             {
                 CreateParams cp = base.CreateParams;
                 // The flags are OR'd so the base form styles are kept.
-                cp.ExStyle |= (0x08000000 | 0x00000080 | 0x00000020 | 0x00080000);
+                cp.ExStyle |= (int)(WindowExtendedStyles.WS_EX_NOACTIVATE | WindowExtendedStyles.WS_EX_TOOLWINDOW | WindowExtendedStyles.WS_EX_TRANSPARENT | WindowExtendedStyles.WS_EX_LAYERED);
                 return cp;
             }
         }
