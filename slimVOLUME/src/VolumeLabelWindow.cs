@@ -45,8 +45,7 @@ namespace AlneNex.SlimKeys.SlimVolume
 
         public override void CreateHandle(CreateParams cp)
         {
-            // Extended style flags for the overlay window; the class text describes it as
-            // click-through and borderless.
+            // Extended style flags for the overlay window: never activated, and topmost.
             cp.ExStyle = (int)(WindowExtendedStyles.WS_EX_NOACTIVATE | WindowExtendedStyles.WS_EX_TOPMOST);
             cp.Parent = IntPtr.Zero;
             cp.Style = unchecked((int)0x86000000);
