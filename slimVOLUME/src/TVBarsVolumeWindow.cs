@@ -54,7 +54,7 @@ namespace AlneNex.SlimKeys.SlimVolume
                     {
                         e.Graphics.FillRectangle(transparentBrush, rect);
                     }
-                    e.Graphics.DrawString(text, Font, brush, (RectangleF)rect, format);
+                    e.Graphics.DrawString(text, Font, brush, rect, format);
 
                     Int32 litBars = 0;
                     if (Volume > 0)

@@ -71,7 +71,7 @@ namespace AlneNex.SlimKeys.SlimVolume
                     volumeSetRadio.Checked = true;
                     // NumericUpDown throws ArgumentOutOfRangeException if the stored value lies
                     // outside the control's Minimum..Maximum.
-                    valueNumericUpDown.Value = (decimal)handler.Value;
+                    valueNumericUpDown.Value = handler.Value;
                     break;
                 // An unknown action rejects the whole handler instead of falling back to a
                 // default.

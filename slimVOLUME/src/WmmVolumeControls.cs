@@ -40,7 +40,7 @@ namespace AlneNex.SlimKeys.SlimVolume
 				newMuteValue.fValue = value ? 1 : 0;
 				// The value is copied into the unmanaged buffer that m_muteDetails.paDetails
 				// points to, because the mixer reads the new state from there.
-				Marshal.StructureToPtr((object)newMuteValue, m_muteDetails.paDetails, false);
+				Marshal.StructureToPtr(newMuteValue, m_muteDetails.paDetails, false);
 
 				int result = WinMM.mixerSetControlDetails(m_mixerHandle, ref m_muteDetails, WinMM.MIXER_SETCONTROLDETAILSF_VALUE);
 				Trace.Assert(result == WinMM.MMSYSERR_NOERROR, "Failed to toggle the mute state.");
@@ -96,7 +96,7 @@ namespace AlneNex.SlimKeys.SlimVolume
 
 				WinMM.MIXERCONTROLDETAILS_UNSIGNED newVolume;
 				newVolume.dwValue = (uint)value;
-				Marshal.StructureToPtr((object)newVolume, m_volumeDetails.paDetails, false);
+				Marshal.StructureToPtr(newVolume, m_volumeDetails.paDetails, false);
 
 				int result = WinMM.mixerSetControlDetails(m_mixerHandle, ref m_volumeDetails, WinMM.MIXER_SETCONTROLDETAILSF_VALUE);
 				Trace.Assert(result == WinMM.MMSYSERR_NOERROR, "Failed to change the volume level.");
