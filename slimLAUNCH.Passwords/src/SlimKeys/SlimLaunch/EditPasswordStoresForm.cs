@@ -145,15 +145,15 @@ namespace AlneNex.SlimKeys.SlimLaunch
                 // Grows the form by however much the editor exceeds the panel's inner area, and
                 // never shrinks it. For example, an editor 500 wide with a panel 400 wide and 20
                 // of padding adds 120 to the width.
-                int std = editor.Width - HostPanel.Width + HostPanel.Padding.Size.Width;
-                if (std > 0)
+                int excess = editor.Width - HostPanel.Width + HostPanel.Padding.Size.Width;
+                if (excess > 0)
                 {
-                    size.Width += std;
+                    size.Width += excess;
                 }
-                std = editor.Height - HostPanel.Height + HostPanel.Padding.Size.Height;
-                if (std > 0)
+                excess = editor.Height - HostPanel.Height + HostPanel.Padding.Size.Height;
+                if (excess > 0)
                 {
-                    size.Height += std;
+                    size.Height += excess;
                 }
                 Size = size;
                 editor.Dock = DockStyle.Fill;
