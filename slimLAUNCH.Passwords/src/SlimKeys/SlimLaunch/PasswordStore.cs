@@ -234,8 +234,7 @@ namespace AlneNex.SlimKeys.SlimLaunch
             node = parentNode.SelectSingleNode(".//BackupData");
             if (node != null)
             {
-                byte[] backupData = Convert.FromBase64String(node.InnerText);
-                m_backupData = backupData;
+                m_backupData = Convert.FromBase64String(node.InnerText);
             }
 
             return true;
