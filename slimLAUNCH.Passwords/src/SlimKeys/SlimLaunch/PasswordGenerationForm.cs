@@ -40,7 +40,7 @@ namespace AlneNex.SlimKeys.SlimLaunch
             this.ComplexDigitsCheck.Checked = complexScheme.Digits;
             this.ComplexSymbolsCheck.Checked = complexScheme.Symbols;
             this.ComplexWebSafeSymbolsCheck.Checked = complexScheme.WebSafeSymbols;
-            manager.UpdateColors((Form)this);
+            manager.UpdateColors(this);
             if (this.ShowDialog() == DialogResult.OK)
             {
                 simpleScheme.Length = (int)this.SimpleLengthUpDown.Value;
@@ -283,14 +283,14 @@ namespace AlneNex.SlimKeys.SlimLaunch
             //
             resources.ApplyResources(this.okButton, "okButton");
             this.okButton.DialogResult = DialogResult.OK;
-            ((Control)this.okButton).Name = "okButton";
+            this.okButton.Name = "okButton";
             this.okButton.PressedBackColor = SystemColors.ButtonHighlight;
             //
             // cancelButton
             //
             resources.ApplyResources(this.cancelButton, "cancelButton");
             this.cancelButton.DialogResult = DialogResult.Cancel;
-            ((Control)this.cancelButton).Name = "cancelButton";
+            this.cancelButton.Name = "cancelButton";
             this.cancelButton.PressedBackColor = SystemColors.ButtonHighlight;
             //
             // PasswordGenerationForm
