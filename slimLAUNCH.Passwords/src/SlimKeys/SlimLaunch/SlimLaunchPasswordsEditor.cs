@@ -193,7 +193,7 @@ namespace AlneNex.SlimKeys.SlimLaunch
 						categoryNode = itemNode.Parent as CategoryTreeNode;
 						// The tree node is removed first. The item is still reachable through
 						// itemNode to take it out of the store afterwards.
-						itemNode.Remove(); ;
+						itemNode.Remove();
 						if ((categoryNode != null) && (categoryNode.Nodes.Count == 0))
 						{
 							m_categoryNodes.Remove(categoryNode.Text);
