@@ -1,7 +1,7 @@
 // Stand-in for the Windows DPAPI memory protection (CryptProtectMemory, behind
 // System.Security.Cryptography.ProtectedMemory), which Mono on Linux does not have: there the
 // framework class throws PlatformNotSupportedException. This copy is compiled into
-// slimLAUNCH.Passwords (009), where it wins over the framework type (warning CS0436), so the
+// slimLAUNCH.Passwords, where it wins over the framework type (warning CS0436), so the
 // code calling ProtectedMemory stays as it is. It encrypts the buffer in place, in blocks of
 // 16 bytes, with AES under a random key made once per process; the scope is not used.
 using System;
