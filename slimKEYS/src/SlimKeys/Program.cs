@@ -69,7 +69,7 @@ namespace AlneNex.SlimKeys
             }
 
             bool created;
-            var myProcess = new System.Threading.Mutex(true, "Local\\alneNex.slimKEYS.exe", out created);
+            var instanceMutex = new System.Threading.Mutex(true, "Local\\alneNex.slimKEYS.exe", out created);
 
             if (created || AllowMultipleInstances || MessageBox.Show("slimKEYS is already running. Hotkeys cannot be shared between different instances. Are you sure you wish to run this second instance?",
                 "slimKEYS already running", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
@@ -87,7 +87,7 @@ namespace AlneNex.SlimKeys
                 // The constructor closes the form when startup is cancelled or fails.
                 if (mg_messageForm.IsDisposed)
                 {
-                    myProcess.Close();
+                    instanceMutex.Close();
                     return;
                 }
                 mg_messageForm.FormClosed += new FormClosedEventHandler(MainMessageForm_FormClosed);
@@ -97,7 +97,7 @@ namespace AlneNex.SlimKeys
                 Application.Run();
             }
 
-            myProcess.Close();
+            instanceMutex.Close();
         }
 
         static void MainMessageForm_FormClosed(object sender, FormClosedEventArgs e)
