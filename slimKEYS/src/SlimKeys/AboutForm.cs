@@ -172,8 +172,8 @@ namespace AlneNex.SlimKeys {
             this.emailLinkLabel.LinkColor = GlobalHotKeyManager.Instance.PrimaryForeColor;
             this.HelpLinkLabel.LinkColor = GlobalHotKeyManager.Instance.PrimaryForeColor;
 
-        	// Replaces any resource text, so the shown version comes only from this literal.
-        	this.VersionLabel.Text = "1.5.9575";
+        	// Replaces any resource text, so the shown version comes only from VersionInfo.
+        	this.VersionLabel.Text = VersionInfo.DynamicVersion;
 		}
 
         private void AlneNexLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e) {

@@ -486,7 +486,7 @@ namespace AlneNex.SlimKeys {
         }
         private void MainMessageForm_Load(object sender, EventArgs e) {
             // Replaces the designer text of the version label.
-            VersionLabel.Text = String.Format("Version {0}", "1.5.9575");
+            VersionLabel.Text = String.Format("Version {0}", VersionInfo.DynamicVersion);
             HideTimer.Enabled = true;
         }
         private void TrayIcon_BalloonTipClosed(object sender, EventArgs e) {

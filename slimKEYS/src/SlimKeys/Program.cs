@@ -37,7 +37,7 @@ namespace AlneNex.SlimKeys
                 {
                     string arg = args[index].ToLower();
                     if (arg == "/?" || arg == "/h" || arg == "/help")
-                        throw new ArgumentException("slimKEYS 1.5");
+                        throw new ArgumentException("slimKEYS " + VersionInfo.StaticVersion);
                     else if (arg == "/i")
                         AllowMultipleInstances = true;
                     else if (arg == "/r")
