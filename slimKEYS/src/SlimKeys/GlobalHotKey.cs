@@ -112,7 +112,7 @@ namespace AlneNex.SlimKeys
                     result |= AlneNex.Win32.Modifiers.Control;
                 if ((Modifiers & Keys.Shift) == Keys.Shift)
                     result |= AlneNex.Win32.Modifiers.Shift;
-                if ((Modifiers & Keys.Sleep) != 0)
+                if ((Modifiers & (Keys.LWin | Keys.RWin)) != 0)
                     result |= AlneNex.Win32.Modifiers.Win;
                 return result;
             }
