@@ -162,7 +162,7 @@ namespace AlneNex.SlimKeys
                 if (m_handlers.Count == 0)
                 {
                     m_manager.RemoveHotKey(this);
-                    ((IDisposable)this).Dispose();
+                    Dispose();
                 }
             }
             finally
