@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
+using AlneNex.Win32;
 
 namespace AlneNex.SlimKeys
 {
@@ -124,8 +125,7 @@ namespace AlneNex.SlimKeys
             get
             {
                 CreateParams cp = base.CreateParams;
-                // NOACTIVATE | TOOLWINDOW
-                cp.ExStyle |= (int)(0x08000000 | 0x80);
+                cp.ExStyle |= (int)(WindowExtendedStyles.WS_EX_NOACTIVATE | WindowExtendedStyles.WS_EX_TOOLWINDOW);
                 return cp;
             }
         }
