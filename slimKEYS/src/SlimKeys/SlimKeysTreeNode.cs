@@ -69,9 +69,9 @@ namespace AlneNex.SlimKeys
                 {
                     // Expanded shows a filled right triangle, 5 pixels per side, sitting on the
                     // bottom-left corner of bounds.
-                    using (SolidBrush darkPen = new SolidBrush(TreeView.LineColor))
+                    using (SolidBrush darkBrush = new SolidBrush(TreeView.LineColor))
                     {
-                        graphics.FillPolygon(darkPen,
+                        graphics.FillPolygon(darkBrush,
                             new Point[]{
                                 new Point(bounds.Left, bounds.Bottom),
                                 new Point(bounds.Left + 5, bounds.Bottom),
