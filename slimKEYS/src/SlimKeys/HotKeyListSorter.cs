@@ -30,13 +30,11 @@ namespace AlneNex.SlimKeys
             // Groups are matched by comparing their tags by reference, not their names.
             if (left.Group.Tag == right.Group.Tag)
             {
-                int textResult = String.Compare(left.Text, right.Text);
-                return textResult;
+                return String.Compare(left.Text, right.Text);
             }
             else
             {
-                int descriptionResult = String.Compare(left.Group.Name, right.Group.Name);
-                return descriptionResult;
+                return String.Compare(left.Group.Name, right.Group.Name);
             }
         }
 

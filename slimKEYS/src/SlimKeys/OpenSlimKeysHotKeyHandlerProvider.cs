@@ -518,8 +518,7 @@ namespace AlneNex.SlimKeys
 					// false, so no help is shown.
 					System.Windows.Forms.DialogResult choice = (System.Windows.Forms.DialogResult)Enum.Parse(
 						typeof(System.Windows.Forms.DialogResult), dictProperties["button"]);
-					bool bShowHelp = choice == System.Windows.Forms.DialogResult.Yes;
-					return bShowHelp;
+					return choice == System.Windows.Forms.DialogResult.Yes;
 				}
 				catch
 				{
