@@ -11,7 +11,7 @@ namespace AlneNex.SlimKeys {
     public class SelectProviderForm : BaseGradientForm {
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.Panel HotKeyPropertyPanel;
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label ProviderLabel;
         private System.Windows.Forms.Label ProviderDescriptionLabel;
         private System.Windows.Forms.ComboBox ProvidersCombo;
         private SlimKeysButton cancelButton;
@@ -36,7 +36,7 @@ namespace AlneNex.SlimKeys {
             this.HotKeyPropertyPanel = new System.Windows.Forms.Panel();
             this.ProviderDescriptionLabel = new System.Windows.Forms.Label();
             this.ProvidersCombo = new System.Windows.Forms.ComboBox();
-            this.label1 = new System.Windows.Forms.Label();
+            this.ProviderLabel = new System.Windows.Forms.Label();
             this.cancelButton = new SlimKeysButton();
             this.okButton = new SlimKeysButton();
             this.HotKeyPropertyPanel.SuspendLayout();
@@ -47,7 +47,7 @@ namespace AlneNex.SlimKeys {
             resources.ApplyResources(this.HotKeyPropertyPanel, "HotKeyPropertyPanel");
             this.HotKeyPropertyPanel.Controls.Add(this.ProviderDescriptionLabel);
             this.HotKeyPropertyPanel.Controls.Add(this.ProvidersCombo);
-            this.HotKeyPropertyPanel.Controls.Add(this.label1);
+            this.HotKeyPropertyPanel.Controls.Add(this.ProviderLabel);
             this.HotKeyPropertyPanel.Name = "HotKeyPropertyPanel";
             // 
             // ProviderDescriptionLabel
@@ -63,10 +63,10 @@ namespace AlneNex.SlimKeys {
             this.ProvidersCombo.Name = "ProvidersCombo";
             this.ProvidersCombo.SelectedIndexChanged += new System.EventHandler(this.ProvidersCombo_SelectedIndexChanged);
             // 
-            // label1
+            // ProviderLabel
             // 
-            resources.ApplyResources(this.label1, "label1");
-            this.label1.Name = "label1";
+            resources.ApplyResources(this.ProviderLabel, "ProviderLabel");
+            this.ProviderLabel.Name = "ProviderLabel";
             // 
             // cancelButton
             // 
