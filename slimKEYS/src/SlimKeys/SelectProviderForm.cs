@@ -74,7 +74,7 @@ namespace AlneNex.SlimKeys {
             this.cancelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             this.cancelButton.Name = "cancelButton";
             this.cancelButton.PressedBackColor = System.Drawing.SystemColors.ButtonHighlight;
-            this.cancelButton.Click += new System.EventHandler(this.slimKeysButton1_Click);
+            this.cancelButton.Click += new System.EventHandler(this.cancelButton_Click);
             // 
             // okButton
             // 
@@ -162,7 +162,7 @@ namespace AlneNex.SlimKeys {
 
         }
 
-        private void slimKeysButton1_Click(object sender, EventArgs e) {
+        private void cancelButton_Click(object sender, EventArgs e) {
 
         }
     }
