@@ -21,8 +21,8 @@ namespace AlneNex.SlimKeys {
         private System.Windows.Forms.ContextMenuStrip TrayMenu;
         private System.Windows.Forms.ToolStripMenuItem EditKeysMenuItem;
         private System.Windows.Forms.ToolStripMenuItem QuitSlimKeysMenuItem;
-        private System.Windows.Forms.Label label1;
-        private System.Windows.Forms.Label label2;
+        private System.Windows.Forms.Label TitleLabel;
+        private System.Windows.Forms.Label CopyrightLabel;
         private GlobalHotKeyManager m_manager;
         private OpenSlimKeysHotKeyHandlerProvider m_openProvider;
         private HotKeysForm m_hotKeysForm;
@@ -47,8 +47,8 @@ namespace AlneNex.SlimKeys {
             this.TrayMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.EditKeysMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.QuitSlimKeysMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.label1 = new System.Windows.Forms.Label();
-            this.label2 = new System.Windows.Forms.Label();
+            this.TitleLabel = new System.Windows.Forms.Label();
+            this.CopyrightLabel = new System.Windows.Forms.Label();
             this.TrayMenu.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -104,29 +104,29 @@ namespace AlneNex.SlimKeys {
             this.QuitSlimKeysMenuItem.Text = "&Quit slimKEYS";
             this.QuitSlimKeysMenuItem.Click += new System.EventHandler(this.QuitSlimKeysMenuItem_Click);
             // 
-            // label1
+            // TitleLabel
             // 
-            this.label1.AutoSize = true;
-            this.label1.BackColor = System.Drawing.Color.Transparent;
-            this.label1.Font = new System.Drawing.Font("Verdana", 20.25F, System.Drawing.FontStyle.Bold,
+            this.TitleLabel.AutoSize = true;
+            this.TitleLabel.BackColor = System.Drawing.Color.Transparent;
+            this.TitleLabel.Font = new System.Drawing.Font("Verdana", 20.25F, System.Drawing.FontStyle.Bold,
                 System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.label1.Location = new System.Drawing.Point(12, 9);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(156, 32);
-            this.label1.TabIndex = 3;
-            this.label1.Text = "slimKEYS";
+            this.TitleLabel.Location = new System.Drawing.Point(12, 9);
+            this.TitleLabel.Name = "TitleLabel";
+            this.TitleLabel.Size = new System.Drawing.Size(156, 32);
+            this.TitleLabel.TabIndex = 3;
+            this.TitleLabel.Text = "slimKEYS";
             // 
-            // label2
+            // CopyrightLabel
             // 
-            this.label2.AutoSize = true;
-            this.label2.BackColor = System.Drawing.Color.Transparent;
-            this.label2.Font = new System.Drawing.Font("Verdana", 8.25F, System.Drawing.FontStyle.Regular,
+            this.CopyrightLabel.AutoSize = true;
+            this.CopyrightLabel.BackColor = System.Drawing.Color.Transparent;
+            this.CopyrightLabel.Font = new System.Drawing.Font("Verdana", 8.25F, System.Drawing.FontStyle.Regular,
                 System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.label2.Location = new System.Drawing.Point(127, 78);
-            this.label2.Name = "label2";
-            this.label2.Size = new System.Drawing.Size(261, 13);
-            this.label2.TabIndex = 4;
-            this.label2.Text = "Copyright © 2006 - alneNex Software Inc.";
+            this.CopyrightLabel.Location = new System.Drawing.Point(127, 78);
+            this.CopyrightLabel.Name = "CopyrightLabel";
+            this.CopyrightLabel.Size = new System.Drawing.Size(261, 13);
+            this.CopyrightLabel.TabIndex = 4;
+            this.CopyrightLabel.Text = "Copyright © 2006 - alneNex Software Inc.";
             // 
             // MainMessageForm
             // 
@@ -136,8 +136,8 @@ namespace AlneNex.SlimKeys {
                 ((int)(((byte)(194)))));
             this.ClientSize = new System.Drawing.Size(400, 100);
             this.ControlBox = false;
-            this.Controls.Add(this.label2);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this.CopyrightLabel);
+            this.Controls.Add(this.TitleLabel);
             this.Controls.Add(this.VersionLabel);
             this.DoubleBuffered = true;
             this.Font = new System.Drawing.Font("Verdana", 9.75F, System.Drawing.FontStyle.Regular,
