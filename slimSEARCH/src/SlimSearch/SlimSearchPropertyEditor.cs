@@ -398,7 +398,7 @@ namespace AlneNex.SlimKeys.SlimSearch
       }
     }
 
-    private void searchEntryListView_KeyDown(object sender, KeyEventArgs e)
+    private void searchEntryList_KeyDown(object sender, KeyEventArgs e)
     {
       if (e.Modifiers == Keys.None)
       {
@@ -749,7 +749,7 @@ namespace AlneNex.SlimKeys.SlimSearch
       searchEntryList.Name = "searchEntryList";
       searchEntryList.DrawItem += new DrawItemEventHandler(searchEntryList_DrawItem);
       searchEntryList.SelectedIndexChanged += new EventHandler(searchEntryList_SelectedIndexChanged);
-      searchEntryList.KeyDown += new KeyEventHandler(searchEntryListView_KeyDown);
+      searchEntryList.KeyDown += new KeyEventHandler(searchEntryList_KeyDown);
       searchEntryList.ContextMenuStrip = searchEntryListContextMenu;
 
       //
