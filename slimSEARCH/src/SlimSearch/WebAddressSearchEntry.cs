@@ -30,8 +30,8 @@ namespace AlneNex.SlimKeys.SlimSearch
         /// <summary>
         /// Creates the entry with specified settings.
         /// </summary>
-        private WebAddressSearchEntry(string title, bool acceptPrefex, string prefix, bool requireSpace) :
-            base(title, acceptPrefex, prefix, requireSpace)
+        private WebAddressSearchEntry(string title, bool acceptPrefix, string prefix, bool requireSpace) :
+            base(title, acceptPrefix, prefix, requireSpace)
         {
         }
 
