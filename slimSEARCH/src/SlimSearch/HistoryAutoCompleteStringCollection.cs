@@ -127,12 +127,12 @@ namespace AlneNex.SlimKeys.SlimSearch
                 }
 
                 // Remove
-                foreach (string rootItem in oldItems)
+                foreach (string oldItem in oldItems)
                 {
                     // The base removal also raises CollectionChanged, but the flag is set, so the
                     // date entry is removed explicitly on the next line.
-                    Remove(rootItem);
-                    m_dates.Remove(rootItem);
+                    Remove(oldItem);
+                    m_dates.Remove(oldItem);
                 }
             }
             finally
