@@ -98,8 +98,7 @@ namespace AlneNex.SlimKeys.SlimSearch
               document.XmlResolver = null;
               document.Load(stream);
 
-              var nodes = document.DocumentElement.SelectNodes("Search");
-              foreach (XmlNode node in nodes)
+              foreach (XmlNode node in document.DocumentElement.SelectNodes("Search"))
               {
                 XmlAttribute typeAttribute = node.Attributes["Type"];
                 String entryTypeName = typeof(WebQuerySearchEntry).FullName;

@@ -292,8 +292,7 @@ namespace AlneNex.SlimKeys.SlimSearch
       {
         foreach (Type type in provider.SearchEntryTypes)
         {
-          SearchEntry entry = provider.CreateInstance(type);
-          newEntries.Add(entry);
+          newEntries.Add(provider.CreateInstance(type));
         }
       }
 
