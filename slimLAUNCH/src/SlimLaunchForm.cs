@@ -251,7 +251,7 @@ namespace AlneNex.SlimKeys.SlimLaunch {
 						m_handler.Sources.Add(source);
 						source.PauseUpdate();
 					} else {
-						((IDisposable)source).Dispose();
+						source.Dispose();
 					}
 				}
 			}
