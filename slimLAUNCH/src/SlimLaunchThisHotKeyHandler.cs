@@ -107,8 +107,7 @@ namespace AlneNex.SlimKeys.SlimLaunch
                         {
                             // The item reads its own settings from the Item element; on failure it
                             // is disposed so a half-loaded item is never kept.
-                            bool success = item.LoadConfiguration(itemNode);
-                            if (success)
+                            if (item.LoadConfiguration(itemNode))
                             {
                                 m_targetItem = item;
                             }
