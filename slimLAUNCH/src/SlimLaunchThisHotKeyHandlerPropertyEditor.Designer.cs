@@ -95,7 +95,7 @@ namespace AlneNex.SlimKeys.SlimLaunch
 			this.Controls.Add(this.ItemTypeLabel);
 			this.Controls.Add(this.label1);
 			this.Name = "SlimLaunchThisHotKeyHandlerPropertyEditor";
-			this.Load += new System.EventHandler(this.SlimLaunchThisEmptyPropertyEditor_Load);
+			this.Load += new System.EventHandler(this.SlimLaunchThisHotKeyHandlerPropertyEditor_Load);
 			this.InnerEditorPanel.ResumeLayout(false);
 			this.ResumeLayout(false);
 			this.PerformLayout();

@@ -30,7 +30,7 @@ namespace AlneNex.SlimKeys.SlimLaunch
 			m_item = item;
 		}
 
-		private void SlimLaunchThisEmptyPropertyEditor_Load(object sender, EventArgs e)
+		private void SlimLaunchThisHotKeyHandlerPropertyEditor_Load(object sender, EventArgs e)
 		{
 			if (m_item != null)
 			{
