@@ -233,7 +233,7 @@ namespace AlneNex.SlimKeys.SlimLaunch
 					// is disposed here.
 					if (provider == null)
 					{
-						((IDisposable)source).Dispose();
+						source.Dispose();
 						return;
 					}
 					
@@ -253,7 +253,7 @@ namespace AlneNex.SlimKeys.SlimLaunch
 						handler.Dispose();
 				}
 				else
-					((IDisposable)source).Dispose();
+					source.Dispose();
 			}
 			catch (Exception except)
 			{
