@@ -223,7 +223,7 @@ namespace AlneNex.SlimKeys.SlimGrab
 			request.ContentType = string.Format("multipart/form-data; boundary={0}", boundary);
 			request.Method = "POST";
 			request.PreAuthenticate = true;
-			request.UserAgent = string.Format("slimGRAB/{0} (http://www.vendor.example/product)", "1.5");
+			request.UserAgent = string.Format("slimGRAB/{0} (http://www.vendor.example/product)", VersionInfo.StaticVersion);
 
 			string boundaryMessage = string.Format("--{0}", boundary);
 			string endBoundaryMessage = string.Format("--{0}--", boundary);
